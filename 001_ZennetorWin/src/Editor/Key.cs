@@ -1,0 +1,223 @@
+using System;
+using Microsoft.Xna.Framework;
+using Zennetor;
+using System.Globalization;
+
+
+namespace ZennetorWin.Editor
+{
+    /// <summary>
+    /// Editor handle for one keyframe; Index and Tag locate the underlying curve data on the owning
+    /// Track.
+    /// </summary>
+    public class Key
+    {
+        #region Public Properties
+        protected float m_time;
+
+        public float Time
+        {
+            get { return m_time; }
+            set { m_time = value; }
+        }
+
+        protected object m_tag;
+
+        public object Tag
+        {
+            get { return m_tag; }
+            set { m_tag = value; }
+        }
+
+
+        public Key()
+        {
+            m_time = 0;
+        }
+
+        public Key(float time)
+        {
+            m_time = time;
+        }
+        #endregion
+
+        #region Parent
+        protected int m_index;
+        public int Index
+        {
+            get { return m_index; }
+            set { m_index = value; }
+        }
+
+        protected Track m_track;
+        public Track Track
+        {
+            get { return m_track; }
+            set { m_track = value; }
+        }
+        #endregion
+
+        #region Override string methods
+
+        /// <summary>
+        /// Movement keys read the three position curves at Index; rotation keys show axis and angle
+        /// in degrees, e.g. W of pi becomes 180.
+        /// </summary>
+        public override string ToString()
+        {
+            IFormatProvider format = CultureInfo.InvariantCulture.NumberFormat;
+            // Invariant culture gives a dot decimal separator whatever the system locale, and at
+            // most two decimals, e.g. 1.256 shows as 1.26.
+            string numberformat = "0.##";
+            if (Track != null)
+            {
+
+                if (Track.Type == Track.TrackType.Movement)
+                {
+                    Path3DMovement m = (Path3DMovement)m_track.Tag;
+                    CurveKey k1 = m.XPath.Keys[m_index];
+                    CurveKey k2 = m.YPath.Keys[m_index];
+                    CurveKey k3 = m.ZPath.Keys[m_index];
+                    return k1.Value.ToString(numberformat, format) + ", " + k2.Value.ToString(numberformat, format) + ", " + k3.Value.ToString(numberformat, format);
+                }
+                else if (Track.Type == Track.TrackType.Rotation)
+                {
+                    QuatCurveSegment k4 = (QuatCurveSegment)m_tag;
+                    Vector4 aa = k4.Q.ToAxisAngle();
+                    return aa.X.ToString(numberformat, format) + ", " + aa.Y.ToString(numberformat, format) + ", " + aa.Z.ToString(numberformat, format) + ", " + (aa.W * (180 / Math.PI)).ToString(numberformat, format);
+
+                }
+
+
+            }
+            // Without a movement or rotation track, the Tag's own text is shown, so Tag must not
+            // be null here.
+            return m_tag.ToString();
+        }
+
+        /// <summary>
+        /// Returns the failed flag from the parse; for rotation keys it is also set true after a
+        /// successful update, so callers see true there too.
+        /// </summary>
+        public bool SetFromString(string value)
+        {
+            bool failed = false;
+            IFormatProvider format = CultureInfo.InvariantCulture.NumberFormat;
+
+            if (Track != null)
+            {
+                if (Track.Type == Track.TrackType.Movement)
+                {
+                    Path3DMovement m = Track.Tag as Path3DMovement;
+                    Vector3 newvalue = value.TryParseVector3(out failed);
+                    if (!failed)
+                    {
+                        CurveKey k1 = m.XPath.Keys[m_index];
+                        CurveKey k2 = m.YPath.Keys[m_index];
+                        CurveKey k3 = m.ZPath.Keys[m_index];
+                        k1.Value = newvalue.X;
+                        k2.Value = newvalue.Y;
+                        k3.Value = newvalue.Z;
+                        // Tangents are recomputed after changing values so the smooth curve passes
+                        // through the new point.
+                        m.XPath.ComputeTangents(CurveTangent.Smooth);
+                        m.YPath.ComputeTangents(CurveTangent.Smooth);
+                        m.ZPath.ComputeTangents(CurveTangent.Smooth);
+                    }
+
+
+                }
+                else if (Track.Type == Track.TrackType.Rotation)
+                {
+
+                    Vector4 newvalue = value.TryParseVector4(out failed);
+                    if (!failed)
+                    {
+                        QuatCurveSegment k4 = m_tag as QuatCurveSegment;
+                        // Text gives the angle in degrees; it is converted to radians, e.g. 90
+                        // becomes pi/2.
+                        Quaternion q = Quaternion.CreateFromAxisAngle(new Vector3(newvalue.X, newvalue.Y, newvalue.Z), (float)((newvalue.W / 180) * Math.PI));
+                        q.Normalize();
+                        k4.Q = q;
+                        Path3DMovement m = Track.Tag as Path3DMovement;
+                        m.RotationCurve.ComputeTangents();
+                        failed = true;
+                    }
+                }
+
+            }
+            return failed;
+        }
+
+        #endregion
+
+        /// <summary>
+        /// Applies Time to the curve data. Movement keys are removed and re-added with the new time
+        /// on each axis curve, so Index may no longer match the key's position afterwards.
+        /// </summary>
+        public void SetNewPosition()
+        {
+            Modifier mod = (Modifier)m_track.Tag;
+            if (mod is Path3DMovement)
+            {
+                Path3DMovement m = mod as Path3DMovement;
+
+                if (m_track.Type == Track.TrackType.Movement)
+                {
+                    CurveKey k1 = m.XPath.Keys[m_index];
+                    m.XPath.Keys.RemoveAt(m_index);
+                    m.XPath.Keys.Add(new CurveKey(m_time, k1.Value));
+                    k1 = m.YPath.Keys[m_index];
+                    m.YPath.Keys.RemoveAt(m_index);
+                    m.YPath.Keys.Add(new CurveKey(m_time, k1.Value));
+                    k1 = m.ZPath.Keys[m_index];
+                    m.ZPath.Keys.RemoveAt(m_index);
+                    m.ZPath.Keys.Add(new CurveKey(m_time, k1.Value));
+                }
+                else if (m_track.Type == Track.TrackType.Rotation)
+                {
+                    QuatCurveSegment k2 = m.RotationCurve.QuaternionCurve[m_index];
+                    k2.Time = m_time;
+                }
+                
+            }
+        }
+
+        /// <summary>
+        /// Removes this key's entries from the curves and recomputes tangents; Index and Tag must
+        /// still point at the key.
+        /// </summary>
+        public void Deleted()
+        {
+            Modifier mod = (Modifier)m_track.Tag;
+            if (mod is Path3DMovement)
+            {
+                Path3DMovement m = mod as Path3DMovement;
+                if (m_track.Type == Track.TrackType.Movement)
+                {
+                    
+                    // All three axis curves are kept the same length, so one index removes the
+                    // matching entry from each.
+                    m.XPath.Keys.RemoveAt(m_index);
+                    m.YPath.Keys.RemoveAt(m_index);
+                    m.ZPath.Keys.RemoveAt(m_index);
+                    m.XPath.ComputeTangents(CurveTangent.Smooth);
+                    m.YPath.ComputeTangents(CurveTangent.Smooth);
+                    m.ZPath.ComputeTangents(CurveTangent.Smooth);
+                }
+                else if (m_track.Type == Track.TrackType.Rotation)
+                {
+                    m.RotationCurve.QuaternionCurve.RemoveAt(m_index);
+                    m.RotationCurve.ComputeTangents();
+                }
+
+            }
+        }
+
+
+
+    }
+
+
+
+}

@@ -1,0 +1,5 @@
+using Microsoft.Xna.Framework;
+ 
+namespace ZennetorWin.Editor
+{
+}
