@@ -11,7 +11,9 @@ namespace Zennetor
         FieldInterlaced,
         LineInterlaced,
         HorizontalSpan,
-        VerticalSpan
+        VerticalSpan,
+        Mono = None,
+        SBS = HorizontalSpan
     }
 
     public enum SpeedState

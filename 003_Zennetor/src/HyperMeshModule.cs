@@ -359,7 +359,7 @@ namespace Zennetor
                     quaternion.W = (float)Math.Cos(Math.PI / 2);
                 }
 
-                m_edgeTransform[i] = Matrix.Transform(Matrix.CreateTranslation(position), quaternion);
+                m_edgeTransform[i] = Matrix.CreateTranslation(position) * Matrix.CreateFromQuaternion(quaternion);
                 m_edgeTransform[i] = Matrix.CreateScale(scale)
                                                         * Matrix.CreateFromQuaternion(quaternion)
                                                         * Matrix.CreateTranslation(position);

@@ -36,13 +36,33 @@ namespace Zennetor
             this.m_Value[0] = (Quaternion)v;
         }
 
+        /// <summary>
+        /// Typed overload that avoids boxing. It writes only the live slot.
+        /// </summary>
+        public void SetValue(Quaternion v)
+        {
+            m_Value[0] = v;
+        }
+
         public Quaternion InitialValue
         {
             get { return m_InitialValue; }
             set { m_InitialValue = value; }
         }
 
-        public QuaternionProperty() { }
+        public QuaternionProperty()
+        {
+            m_Value[0] = Quaternion.Identity;
+            m_Value[1] = Quaternion.Identity;
+            m_InitialValue = Quaternion.Identity;
+        }
+
+        public QuaternionProperty(Quaternion m)
+        {
+            m_Value[0] = m;
+            m_Value[1] = m;
+            m_InitialValue = m;
+        }
 
         public QuaternionProperty(QuaternionProperty p)
             : base(p)

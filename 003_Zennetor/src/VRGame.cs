@@ -375,7 +375,9 @@ namespace Zennetor
         private void UpdateThread()
         {
             // Sets the ProcessorAffinity for the thread - here we only have the num 5 affinity (not 0, which runs the taskbar interferes etc.. as well as game + render threads)
+#if XBOX
             Thread.CurrentThread.SetProcessorAffinity(new[] { 5 });
+#endif
 
             float gameTime = 0.0f;
             for (;;)
