@@ -33,6 +33,7 @@ namespace ZennetorWin.Editor
 
         protected Matrix m_toRealWorldPosition;
         protected bool m_hasFocus = false;
+        [DesignerSerializationVisibility(DesignerSerializationVisibility.Hidden)]
         public bool HasFocus { get { return m_hasFocus; } set { m_hasFocus = value; } }
 
         public DynobEditorWin()

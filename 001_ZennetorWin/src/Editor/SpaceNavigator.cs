@@ -44,6 +44,15 @@ namespace ZennetorWin.Editor
 
 		delegate void SetSensorInputCallback();
 
+		public SpaceNavigator()
+		{
+			device = new TDx.TDxInput.Device();
+			sensor = device.Sensor;
+			sensor.SensorInput += new TDx.TDxInput._ISensorEvents_SensorInputEventHandler(sensor_SensorInput);
+			lastUpdate = DateTime.Now;
+			device.Connect();
+		}
+
 		private void sensor_SensorInput()
 		{
 			Vector3 scale = new Vector3(1, 1, 1);

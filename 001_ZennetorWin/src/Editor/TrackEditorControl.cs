@@ -12,6 +12,7 @@ namespace ZennetorWin.Editor
 	public partial class TrackEditorControl : UserControl
 	{
 		protected Key m_selectedKey;
+		[DesignerSerializationVisibility(DesignerSerializationVisibility.Hidden)]
 		public Key SelectedKey { get { return m_selectedKey; } set { m_selectedKey = value; } }
 
 		protected Playback m_playback = new Playback();
@@ -24,6 +25,7 @@ namespace ZennetorWin.Editor
 
 		protected List<Label> m_trackLabels = new List<Label>();
 		protected int m_trackHeight = 30;
+		[DesignerSerializationVisibility(DesignerSerializationVisibility.Visible)]
 		public int TrackHeight { get { return m_trackHeight; } set { m_trackHeight = value; } }
 
 		//list of modifiers that are determined by this track editor control

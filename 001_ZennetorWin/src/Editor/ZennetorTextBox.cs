@@ -10,6 +10,7 @@ namespace ZennetorWin.Editor
     {
         
         protected bool m_onlyNumbers;
+        [System.ComponentModel.DesignerSerializationVisibility(System.ComponentModel.DesignerSerializationVisibility.Visible)]
         public bool OnlyNumbers
         {
             get { return m_onlyNumbers; }
