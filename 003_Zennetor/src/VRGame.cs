@@ -227,7 +227,7 @@ namespace Zennetor
             // size with 1920x1080 or 1280x720.
             GraphicsManager.PreferredBackBufferHeight = m_renderWindow.Height;
             GraphicsManager.IsFullScreen = m_renderWindow.Fullscreen;
-            GraphicsManager.PreferMultiSampling = true;
+            GraphicsManager.PreferMultiSampling = m_renderWindow.AntiAlias;
     
                    
                        
