@@ -161,7 +161,7 @@ namespace Lingolu
 				{
 					m_fadeFactor = deltaT / m_fadeDuration;			
 				}
-				m_fadeFactor.Clamp(0.0f, 1.0f);
+				m_fadeFactor = m_fadeFactor.Clamp(0.0f, 1.0f);
 			}
 
 			if (m_fadeOut)
@@ -179,7 +179,7 @@ namespace Lingolu
 				{
 					m_fadeFactor = deltaT / m_fadeDuration;			
 				}
-				m_fadeFactor.Clamp(0.0f, 1.0f);
+				m_fadeFactor = m_fadeFactor.Clamp(0.0f, 1.0f);
 			}
 
 			if (m_isAnimating)

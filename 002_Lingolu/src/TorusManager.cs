@@ -1,3 +1,4 @@
+using System;
 using System.Collections.Generic;
 using System.Linq;
 
@@ -57,6 +58,77 @@ namespace Lingolu
             get { return m_activeTorusIndex == m_torusList.Count; }
         }
 
+        /// <summary>
+        /// Replaces the list with the tori of the given level and highlights the first one. Each
+        /// level needs a torus with id 0, since Reset looks for it.
+        /// </summary>
+        public void LoadAllTorus(int levelId)
+        {
+            m_torusList = DynobFactory.Instance.CreateAllInstances("torus", levelId);
+            m_torusList.ForEach(torus => torus.OnStart());
+            Reset();
+        }
+
+        /// <summary>
+        /// Checks the player against the active torus only. Its ring lies in the torus's local XY
+        /// plane and, at scale 1, spans 0.5 to 0.55 from the axis, as the torus model does; it is
+        /// scaled by scale.X. Crossing the plane inside the ring passes the torus, which makes the
+        /// next id the active one; touching the ring bounces the player back.
+        /// </summary>
+        public void TestFlythrough(Dynob player, float gameTime)
+        {
+            Dynob torus = m_torusList.FirstOrDefault(TorusIndexPredicateCollider);
+            if (torus == null)
+            {
+                return;
+            }
+
+            Vector3 torusPos = TransformToRealWorld(torus, ((Vector3Property)torus.GetPropertyByName("position")).Value);
+            Vector3 playerPos = TransformToRealWorld(player, ((Vector3Property)player.GetPropertyByName("position")).Value);
+            Quaternion rotation = ((QuaternionProperty)torus.GetPropertyByName("rotation")).Value;
+            float ringRadius = 0.525f * ((Vector3Property)torus.GetPropertyByName("scale")).Value.X;
+            float tubeRadius = 0.025f * ((Vector3Property)torus.GetPropertyByName("scale")).Value.X;
+            // The player's size, as ObstacleManager counts it.
+            float terrainthickness = 0.003f;
+
+            // The player's offset in the torus's own frame: Z is the distance from the ring's
+            // plane, and the XY length the distance from its axis.
+            Vector3 offset = Vector3.Transform(playerPos - torusPos, Quaternion.Inverse(rotation));
+            float axisDistance = new Vector2(offset.X, offset.Y).Length();
+            float tubeDistance = new Vector2(axisDistance - ringRadius, offset.Z).Length();
+            int planeSign = Math.Sign(offset.Z);
+
+            // While "collide" is set the player's controller leaves the speed alone, so the
+            // reversed speed carries the player out of the tube before it can bounce again.
+            BoolProperty collide = (BoolProperty)player.GetPropertyByName("collide");
+            bool touching = tubeDistance < tubeRadius + terrainthickness;
+            if (touching && !collide.Value)
+            {
+                FloatProperty speed = (FloatProperty)player.GetPropertyByName("speed");
+                speed.Value = speed.Value == 0 ? -0.2f : -speed.Value;
+                SoundManager.Instance.HitTorus();
+            }
+            collide.Value = touching;
+
+            // The side is compared with the one seen in the last test of the same torus, so the
+            // first test of a newly active torus only records it. The crossing has to be inside
+            // the hole without touching the ring.
+            if (torus == m_lastCollidingTorus && planeSign != m_lastTorusPlaneSign && !touching && axisDistance < ringRadius - tubeRadius)
+            {
+                ((Vector3Property)torus.GetPropertyByName("color")).Reset();
+                m_activeTorusIndex++;
+                Dynob next = m_torusList.FirstOrDefault(TorusIndexPredicate);
+                if (next != null)
+                {
+                    ((Vector3Property)next.GetPropertyByName("color")).Value = m_highlight;
+                }
+                SoundManager.Instance.TorusFlyThrough();
+            }
+
+            m_lastCollidingTorus = torus;
+            m_lastTorusPlaneSign = planeSign;
+        }
+
         public void UpdateValue(float t)
         {
             for (int index = 0; index < m_torusList.Count; index++)
@@ -68,6 +140,7 @@ namespace Lingolu
         public void Reset()
         {
             m_playerBurning = false;
+            m_lastCollidingTorus = null;
 
             m_torusList.ForEach(torus => torus.Reset());
 

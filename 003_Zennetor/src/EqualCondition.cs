@@ -70,9 +70,8 @@ namespace Zennetor
 				return false;
 			}
 			
-			// The == operator works on the results of GetValue. If those are boxed objects, this
-			// tests reference equality rather than value equality.
-			return prop1.GetValue() == prop2.GetValue();
+			// GetValue boxes the values, so they are compared with Equals, not by reference.
+			return object.Equals(prop1.GetValue(), prop2.GetValue());
 		}
 		
 	}
