@@ -86,8 +86,9 @@ namespace Lingolu
             Vector3 torusPos = TransformToRealWorld(torus, ((Vector3Property)torus.GetPropertyByName("position")).Value);
             Vector3 playerPos = TransformToRealWorld(player, ((Vector3Property)player.GetPropertyByName("position")).Value);
             Quaternion rotation = ((QuaternionProperty)torus.GetPropertyByName("rotation")).Value;
-            float ringRadius = 0.525f * ((Vector3Property)torus.GetPropertyByName("scale")).Value.X;
-            float tubeRadius = 0.025f * ((Vector3Property)torus.GetPropertyByName("scale")).Value.X;
+            float scale = ((Vector3Property)torus.GetPropertyByName("scale")).Value.X;
+            float ringRadius = 0.525f * scale;
+            float tubeRadius = 0.025f * scale;
             // The player's size, as ObstacleManager counts it.
             float terrainthickness = 0.003f;
 
