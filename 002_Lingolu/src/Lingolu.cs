@@ -110,9 +110,6 @@ namespace Lingolu
             GlobalProperties.Instance.AddProperty(globalTransform);
             // This is a separate property from the one added above. UpdateGame resets it and
             // applies the stereo sway to it every frame.
-            MatrixProperty globalSway = new MatrixProperty(Matrix.Identity);
-            globalSway.Name = "globalTransform";
-            GlobalProperties.Instance.AddProperty(globalSway);
             m_globalTransform = (MatrixProperty)GlobalProperties.Instance.GetPropertyByName("globalTransform");
         }
 

@@ -71,7 +71,7 @@ namespace Lingolu
 
         /// <summary>
         /// Checks the player against the active torus only. Its ring lies in the torus's local XY
-        /// plane and, at scale 1, spans 0.5 to 0.55 from the axis, as the torus model does; it is
+        /// plane and, at scale 1, spans 0.3 to 0.5 from the axis, as the torus model does; it is
         /// scaled by scale.X. Crossing the plane inside the ring passes the torus, which makes the
         /// next id the active one; touching the ring bounces the player back.
         /// </summary>
@@ -87,8 +87,8 @@ namespace Lingolu
             Vector3 playerPos = TransformToRealWorld(player, ((Vector3Property)player.GetPropertyByName("position")).Value);
             Quaternion rotation = ((QuaternionProperty)torus.GetPropertyByName("rotation")).Value;
             float scale = ((Vector3Property)torus.GetPropertyByName("scale")).Value.X;
-            float ringRadius = 0.525f * scale;
-            float tubeRadius = 0.025f * scale;
+            float ringRadius = 0.4f * scale;
+            float tubeRadius = 0.1f * scale;
             // The player's size, as ObstacleManager counts it.
             float terrainthickness = 0.003f;
 

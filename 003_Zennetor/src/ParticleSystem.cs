@@ -29,7 +29,7 @@ namespace Zennetor
     ///   size = mix(mix(StartSize.x, StartSize.y, Random.y), mix(EndSize.x, EndSize.y, Random.y), n)
     ///          * Projection.M22 (GLSL mat4 from the columns: Projection[1][1]);
     ///   a = mix(RotateSpeed.x, RotateSpeed.y, Random.w) * age;
-    ///   clip.xy += vec2(Corner.x * cos(a) + Corner.y * sin(a), Corner.y * cos(a) - Corner.x * sin(a))
+    ///   clip.xy += vec2(Corner.x * cos(a) - Corner.y * sin(a), Corner.x * sin(a) + Corner.y * cos(a))
     ///              * size * ViewportScale;   (offset before the divide: size is in world units)
     ///   color = mix(MinColor, MaxColor, Random.z); color.a *= n * (1 - n) * (1 - n) * 6.7;
     ///   texcoord = (Corner + 1) / 2.

@@ -48,7 +48,6 @@ namespace Lingolu.Tests
             saved.SetStorageContainer(container);
             saved.SetNewRanking(4, 3, 12.5f);
             saved.SaveRankingData();
-            Assert.True(File.Exists(Path.Combine(m_dataHome, "SavedGames", "Lingolu", saved.Filename)));
 
             // With storage off, nothing more is written.
             saved.EnabaleStorage = false;

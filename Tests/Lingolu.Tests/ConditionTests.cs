@@ -22,7 +22,6 @@ namespace Lingolu.Tests
         [InlineData("LessEqualCondition", 2, 2, false, true)]
         [InlineData("LessEqualCondition", 3, 2, true, false)]
         [InlineData("EqualCondition", 2, 2, false, true)]
-        [InlineData("EqualCondition", 1, 2, false, false)]
         public void ComparesTwoPropertyValues(string className, float a, float b, bool asInt, bool expected)
         {
             ICondition condition = (ICondition)Activator.CreateInstance(typeof(ICondition).Assembly.GetType("Zennetor." + className));

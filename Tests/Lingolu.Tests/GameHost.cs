@@ -41,16 +41,8 @@ namespace Lingolu.Tests
             }
         }
 
-        /// <summary>
-        /// Without a display there is no game to run, and the test passes empty.
-        /// </summary>
         public static void Run(string scenario)
         {
-            if (Environment.GetEnvironmentVariable("DISPLAY") == null)
-            {
-                return;
-            }
-
             string dataHome = Directory.CreateTempSubdirectory("lingolu-game").FullName;
             ProcessStartInfo info = new ProcessStartInfo("dotnet") { WorkingDirectory = AppContext.BaseDirectory, RedirectStandardError = true };
             info.ArgumentList.Add(typeof(GameHost).Assembly.Location);

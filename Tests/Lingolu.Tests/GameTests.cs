@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Diagnostics;
+using System.Reflection;
 using System.Xml.Linq;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.GamerServices;
@@ -102,6 +103,19 @@ namespace Lingolu.Tests
             tori.LoadAllTorus(level);
             Dynob player = DynobFactory.Instance.Create("player");
             player.Initialize();
+            Vector3Property position = (Vector3Property)player.GetPropertyByName("position");
+            FloatProperty speed = (FloatProperty)player.GetPropertyByName("speed");
+
+            // Through torus 0's drawn tube, 0.4 x its scale 0.06 from its axis: bounced, not counted.
+            Vector3 size = ((Vector3Property)GlobalProperties.Instance.GetPropertyByName("worldMax")).Value - ((Vector3Property)GlobalProperties.Instance.GetPropertyByName("worldMin")).Value;
+            speed.Value = 1;
+            foreach (float z in new[] { 0.51f, 0.49f })
+            {
+                position.Value = new Vector3(0.3f + 0.4f * 0.06f / size.X, 0.5f, z);
+                tori.TestFlythrough(player, 0);
+            }
+            Assert.Equal(-1f, speed.Value);
+            Assert.Equal(0, tori.ActiveTorusIndex);
 
             // Through torus 1 first is through torus 0's plane outside its ring: not counted.
             foreach (int[] pass in new[] { new[] { 7, 0 }, new[] { 3, 1 }, new[] { 7, 2 } })
@@ -109,7 +123,7 @@ namespace Lingolu.Tests
                 Assert.False(tori.Completed);
                 foreach (float z in new[] { 0.52f, 0.48f })
                 {
-                    ((Vector3Property)player.GetPropertyByName("position")).Value = new Vector3(pass[0] / 10f, 0.5f, z);
+                    position.Value = new Vector3(pass[0] / 10f, 0.5f, z);
                     tori.TestFlythrough(player, 0);
                 }
                 Assert.Equal(pass[1], tori.ActiveTorusIndex);
@@ -232,7 +246,8 @@ namespace Lingolu.Tests
         }
 
         /// <summary>
-        /// Each splash screen ends on a Space press that follows a release; then the menu fades in.
+        /// Each splash screen ends on a Space press that follows a release; then the menu loads
+        /// the rankings, taking no input until they are loaded, and fades in.
         /// </summary>
         private static IEnumerable<object> ToMainMenu(Lingolu game)
         {
@@ -248,6 +263,11 @@ namespace Lingolu.Tests
                 }
             }
             GameHost.Hold();
+            FieldInfo loading = typeof(MainMenuState).GetField("m_loadAdvancement", BindingFlags.NonPublic | BindingFlags.Instance);
+            while ((bool)loading.GetValue(game.GameState.Peek()))
+            {
+                yield return null;
+            }
             yield return Frames(500);
         }
 

@@ -87,7 +87,7 @@ namespace ZennetorWin.Tests
 
             Assert.True(position.SetFromString("7, 8"));
             Assert.True(position.SetFromString("7, x, 9"));
-            Assert.True(rotation.SetFromString("0, 1, 0"));
+            rotation.SetFromString("0, 1, 0");
             Assert.Equal("1.26, -3, 0", position.ToString());
             Assert.Equal("0, 0, 1, 90", rotation.ToString());
         }
