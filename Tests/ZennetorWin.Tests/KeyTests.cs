@@ -69,8 +69,9 @@ namespace ZennetorWin.Tests
             Assert.Equal("1.26, -3, 0", position.ToString());
             Assert.Equal("0, 0, 1, 90", rotation.ToString());
 
-            position.SetFromString("7, 8.5, -9");
-            rotation.SetFromString("0, 1, 0, 180");
+            // SetFromString answers whether the text failed.
+            Assert.False(position.SetFromString("7, 8.5, -9"));
+            Assert.False(rotation.SetFromString("0, 1, 0, 180"));
             Assert.Equal(new Vector3(7, 8.5f, -9), path.EvaluatePosition(1));
             Assert.Equal(LoadPath(First, new Vector4(1, 7, 8.5f, -9), Last).EvaluatePosition(0.5f), path.EvaluatePosition(0.5f));
             AssertRotation(Rotation(0, 1, 0, 180), path.RotationCurve.Evaluate(1));
@@ -87,7 +88,7 @@ namespace ZennetorWin.Tests
 
             Assert.True(position.SetFromString("7, 8"));
             Assert.True(position.SetFromString("7, x, 9"));
-            rotation.SetFromString("0, 1, 0");
+            Assert.True(rotation.SetFromString("0, 1, 0"));
             Assert.Equal("1.26, -3, 0", position.ToString());
             Assert.Equal("0, 0, 1, 90", rotation.ToString());
         }
@@ -135,6 +136,8 @@ namespace ZennetorWin.Tests
 
             Assert.Equal(new[] { 0f, 1.5f, 2f }, Array.ConvertAll(new[] { 0, 1, 2 }, i => path.ZPath.Keys[i].Position));
             Assert.Equal(new Vector3(1.256f, -3, 0), path.EvaluatePosition(1.5f));
+            // The path runs as smoothly through the moved key as one loaded with it there.
+            Assert.Equal(LoadPath(First, new Vector4(1.5f, 1.256f, -3, 0), Last).EvaluatePosition(0.75f), path.EvaluatePosition(0.75f));
             Assert.Equal("1.26, -3, 0", position.ToString());
             AssertRotation(Rotation(0, 0, 1, 90), path.RotationCurve.Evaluate(1.5f));
         }

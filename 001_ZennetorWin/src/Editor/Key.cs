@@ -96,8 +96,8 @@ namespace ZennetorWin.Editor
         }
 
         /// <summary>
-        /// Returns the failed flag from the parse; for rotation keys it is also set true after a
-        /// successful update, so callers see true there too.
+        /// Returns the failed flag from the parse: true when the text is not a value for the key,
+        /// which is then left unchanged.
         /// </summary>
         public bool SetFromString(string value)
         {
@@ -141,7 +141,6 @@ namespace ZennetorWin.Editor
                         k4.Q = q;
                         Path3DMovement m = Track.Tag as Path3DMovement;
                         m.RotationCurve.ComputeTangents();
-                        failed = true;
                     }
                 }
 
@@ -173,6 +172,9 @@ namespace ZennetorWin.Editor
                     k1 = m.ZPath.Keys[m_index];
                     m.ZPath.Keys.RemoveAt(m_index);
                     m.ZPath.Keys.Add(new CurveKey(m_time, k1.Value));
+                    m.XPath.ComputeTangents(CurveTangent.Smooth);
+                    m.YPath.ComputeTangents(CurveTangent.Smooth);
+                    m.ZPath.ComputeTangents(CurveTangent.Smooth);
                 }
                 else if (m_track.Type == Track.TrackType.Rotation)
                 {

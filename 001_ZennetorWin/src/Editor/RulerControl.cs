@@ -37,10 +37,10 @@ namespace ZennetorWin.Editor
 
             Graphics graphics = e.Graphics;
 
-            SolidBrush brush = new SolidBrush(Color.Beige);
+            using SolidBrush brush = new SolidBrush(Color.Beige);
             graphics.FillRectangle(brush, 0, 0, this.Bounds.Width, this.Bounds.Height);
 
-            Brush pBrush = new SolidBrush(Color.Black);
+            using Brush pBrush = new SolidBrush(Color.Black);
             // The marker is a downward triangle whose tip sits at y = 25, at the pixel of the
             // current playback time.
             int x = m_canvasControl.TimeToPixelX(m_editorControl.Playback.Time);
@@ -73,12 +73,12 @@ namespace ZennetorWin.Editor
             }
 
 
-            Pen pen = new Pen(Color.Black);
+            using Pen pen = new Pen(Color.Black);
             Point startPoint = new Point();
             Point startSmallPoint = new Point();
             Point endPoint = new Point();
-            SolidBrush textBrush = new SolidBrush(Color.Red);
-            StringFormat drawFormat = new StringFormat();
+            using SolidBrush textBrush = new SolidBrush(Color.Red);
+            using StringFormat drawFormat = new StringFormat();
             drawFormat.Alignment = StringAlignment.Center;
             drawFormat.LineAlignment = StringAlignment.Center;
 

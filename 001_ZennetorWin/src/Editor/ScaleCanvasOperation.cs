@@ -40,9 +40,7 @@ namespace ZennetorWin.Editor
 				int dif = (e.X - m_lastEventMousePosition);
 				// The horizontal zoom grows with the current scale, so one pixel changes it by
 				// 1/500 of itself; e.g. 10 px at scale 1 adds 0.02.
-				Vector2 zoomScale = new Vector2(dif * m_canvasControl.scale.X / 500f, m_canvasControl.scale.Y);
-				// The Y term equals the current scale, so each zoom step doubles the vertical
-				// scale.
+				Vector2 zoomScale = new Vector2(dif * m_canvasControl.scale.X / 500f, 0);
 				m_canvasControl.scale += zoomScale;
 
 				//move to static point based on time

@@ -63,9 +63,7 @@ namespace ZennetorWin.Editor
 			TimeSpan dif = now - lastUpdate;
 			lastUpdate = now;
 
-			// TimeSpan.Milliseconds is only the 0-999 part, so gaps of a second or more wrap; e.g.
-			// 1.2 s gives 200.
-			scalar = (double)dif.Milliseconds / sensor.Period;
+			scalar = (double)dif.TotalMilliseconds / sensor.Period;
 			scalar *= 0.001f;
 
 			// After an idle reading the elapsed time spans the pause, so the first moving reading

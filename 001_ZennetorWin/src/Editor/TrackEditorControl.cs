@@ -423,8 +423,8 @@ namespace ZennetorWin.Editor
 		{
 			if (m_selectedKey != null)
 			{
-				bool success = m_selectedKey.SetFromString(keyValueTextBox.Text);
-				if (success == true)
+				bool failed = m_selectedKey.SetFromString(keyValueTextBox.Text);
+				if (failed == true)
 				{
 					UpdateKeyValueText();
 				}
