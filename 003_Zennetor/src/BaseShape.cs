@@ -88,7 +88,7 @@ namespace Zennetor
           graphics.GraphicsDevice.SetVertexBuffer( mesh.MeshParts[iPart].VertexBuffer);
           graphics.GraphicsDevice.Indices = mesh.MeshParts[iPart].IndexBuffer;
           graphics.GraphicsDevice.DrawIndexedPrimitives( PrimitiveType.TriangleList,
-                                           part.StartIndex,
+                                           part.VertexOffset,
                                            0,
                                            part.NumVertices,
                                            part.StartIndex,

@@ -19,7 +19,8 @@ namespace Zennetor
 		private string m_rotationString = "rotation";
 		private string m_scaleString = "scale";
 
-		private object m_lock = new object();
+		// Static like the pool it guards, so every instance takes the same lock.
+		private static object m_lock = new object();
 		
 		/// <summary>
 		/// The pool is static, so every instance shares it. Each Initialize pushes 15 more, so the
@@ -53,15 +54,15 @@ namespace Zennetor
 		
 		public Lightning GetLightning()
 		{
-			// Count is read outside the lock, so another thread can empty the stack between the
-			// check and the Pop.
+			// Count is read outside the lock; if another thread empties the stack before the pop,
+			// TryPop leaves the result null.
 			if (m_lightningStack.Count > 0)
 			{
 				Lightning result = null;
 			
 				lock(m_lock)
 				{
-					result = m_lightningStack.Pop();
+					m_lightningStack.TryPop(out result);
 				}
 				
 				if (result != null)

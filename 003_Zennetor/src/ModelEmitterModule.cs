@@ -91,13 +91,13 @@ namespace Zennetor
                 foreach (ModelMeshPart meshPart in mesh.MeshParts)
                 {
                     //copy vertex data to vertexBufferTransformed
-                    int vertexStride = mesh.MeshParts[0].VertexBuffer.VertexDeclaration.VertexStride;
+                    int vertexStride = meshPart.VertexBuffer.VertexDeclaration.VertexStride;
                     int vertexBufferSize = meshPart.NumVertices;
                     Vector3[] vertex = new Vector3[vertexBufferSize];
                     // Reads only the leading Vector3 of each vertex, stepping by the stride to
                     // skip the rest of the vertex data.
                     meshPart.VertexBuffer.GetData<Vector3>(
-                               meshPart.StartIndex * vertexStride,
+                               meshPart.VertexOffset * vertexStride,
                                vertex, 0, meshPart.NumVertices, vertexStride);
 
                     for (int i = 0; i < vertexBufferSize; i++)

@@ -260,10 +260,16 @@ namespace Zennetor
 
             if (m_offscreenModelName != null)
             {
-                // The offscreen model shares the same material instance as the main model, so a
-                // colour set on one is seen by the other.
+                // A ColorMaterial model gives the offscreen model a material of its own on the same
+                // effect, so the opaque colour Draw gives it leaves the main model's alpha alone.
+                // Other materials are shared, so a colour set on one is seen by the other.
                 m_offscreenXnaModel = new XnaModelShape();
                 m_offscreenXnaModel.Material = material;
+                if (material is ColorMaterial)
+                {
+                    m_offscreenXnaModel.Material = new ColorMaterial();
+                    m_offscreenXnaModel.Material.Initialize(material.Effect);
+                }
                 m_offscreenXnaModel.Initialize(DynobFactory.Instance.ContentManager,
                     DynobFactory.Instance.GraphicsManager, m_offscreenModelName);
             }
@@ -320,11 +326,13 @@ namespace Zennetor
         /// <param name="camera"></param>
         public override void Draw(GraphicsDeviceManager graphics, Camera camera)
         {
-            // The cast assumes a ColorMaterial; a RayLine model with a wafting property would
-            // throw here.
-            if (m_wafting != null)
+            // Only a ColorMaterial has wafting; a RayLine model ignores the wafting property. An
+            // offscreen model of a ColorMaterial model has a ColorMaterial of its own.
+            if (m_wafting != null && m_xnaModel.Material is ColorMaterial)
             {
                 ((ColorMaterial)m_xnaModel.Material).Wafting = m_wafting.Value;
+                if (m_offscreenXnaModel != null)
+                    ((ColorMaterial)m_offscreenXnaModel.Material).Wafting = m_wafting.Value;
             }
             
             // Computed once and reused for the offscreen and glow models, so all copies stay
@@ -392,12 +400,16 @@ namespace Zennetor
             }
            
             
-            // m_color is used without a null check here, so glow models need a color property.
+            // Without a color property the glow model keeps its material's colour, as the main
+            // model does.
             if (m_xnaGlowModel != null)
             {
                 m_xnaGlowModel.DoTransform(m_modelTransform);
-                ((ColorMaterial)m_xnaGlowModel.Material).Color =
-                    new Vector4(m_color.Value, alpha);
+                if (m_color != null)
+                {
+                    ((ColorMaterial)m_xnaGlowModel.Material).Color =
+                        new Vector4(m_color.Value, alpha);
+                }
                 if (alpha == 1)
                 {
                     SceneManager.Instance.EnqueShape(m_xnaGlowModel);

@@ -144,9 +144,10 @@ namespace Zennetor
 
 			foreach(ModelMesh mesh in model.Meshes)
 			{
-				// Only the last mesh's sphere survives this loop, and GetBoundingSphere uses that
-				// one sphere.
-				this.m_boundingSphere = mesh.BoundingSphere;
+				// Each mesh's sphere is moved by its bone into model space and merged, so the one
+				// sphere GetBoundingSphere uses holds every mesh.
+				BoundingSphere meshSphere = mesh.BoundingSphere.Transform(transforms[mesh.ParentBone.Index]);
+				this.m_boundingSphere = mesh == model.Meshes[0] ? meshSphere : BoundingSphere.CreateMerged(this.m_boundingSphere, meshSphere);
 				
 				// Indices are read as short below, so only the first part of each mesh is checked
 				// for 16-bit indices. A failed check is reported and loading goes on.
@@ -188,7 +189,7 @@ namespace Zennetor
 					// full stride. This assumes the position sits at offset zero in the vertex
 					// declaration.
 					part.VertexBuffer.GetData<Vector3>(
-						part.StartIndex * part.VertexBuffer.VertexDeclaration.VertexStride,
+						part.VertexOffset * part.VertexBuffer.VertexDeclaration.VertexStride,
 						verts,
 						0,
 						part.NumVertices,

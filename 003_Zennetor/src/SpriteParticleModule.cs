@@ -77,10 +77,12 @@ namespace Zennetor
             
             m_sprite = new SpriteBatch(DynobFactory.Instance.GraphicsManager.GraphicsDevice);
             if(m_textureName!=null)
+            {
                 m_texture = DynobFactory.Instance.ContentManager.Load<Texture2D>(m_textureName);
-            //the part that keeps the image centered over its origin
-            m_origin.X = m_texture.Width / 2;
-            m_origin.Y = m_texture.Height / 2;
+                //the part that keeps the image centered over its origin
+                m_origin.X = m_texture.Width / 2;
+                m_origin.Y = m_texture.Height / 2;
+            }
 
             // Pool size is howManyEffects times maxNumParticles; with 3 and 50 that is 150
             // particles, allocated once and never grown.
@@ -112,7 +114,7 @@ namespace Zennetor
         public void AddParticles(Vector2 where)
         {
             //determine how many particles we want
-            int n = m_rand.Next(minNumParticles, maxNumParticles);
+            int n = m_rand.Next(minNumParticles, maxNumParticles + 1);
 
             //for as many as we want and have available, add a particle
             for (int i = 0; (i < n) && m_freeParticles.Count > 0; i++)
@@ -225,7 +227,8 @@ namespace Zennetor
 
             foreach (Particle2D particle in m_particles)
             {
-                if (particle.Active)
+                // Without a texture the particles run but are not drawn.
+                if (particle.Active && m_texture != null)
                 {
                     //normalized lifetime to determine which "phase" of our transition we are in
                     //, ie, when we just start off, we should be transparent, then fade in, then once

@@ -51,6 +51,8 @@ namespace Zennetor
             }
             else
             {
+                // The fade-in ends opaque, whatever frame first passes 11000.
+                m_alpha.Value = 1;
                 Active = false;
             }
         }

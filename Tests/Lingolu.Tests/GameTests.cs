@@ -1,10 +1,13 @@
 using System;
 using System.Collections.Generic;
 using System.Diagnostics;
+using System.Linq;
 using System.Reflection;
 using System.Xml.Linq;
 using Microsoft.Xna.Framework;
+using Microsoft.Xna.Framework.Content;
 using Microsoft.Xna.Framework.GamerServices;
+using Microsoft.Xna.Framework.Graphics;
 using Microsoft.Xna.Framework.Input;
 using Xunit;
 using Zennetor;
@@ -292,6 +295,135 @@ namespace Lingolu.Tests
             {
                 yield return null;
             }
+        }
+
+        [Theory]
+        [InlineData(nameof(MeshPartsReadAtTheirOffsets))]
+        [InlineData(nameof(ModelsDrawWithTheirEffects))]
+        [InlineData(nameof(SpriteParticlesNeedNoTexture))]
+        public void ModulesInGame(string scenario)
+        {
+            GameHost.Run(scenario);
+        }
+
+        // One vertex buffer holds three unused vertices, mesh B's triangle and mesh A's, which
+        // covers the screen; each part's indices count from its own vertex offset. B's bone moves
+        // it by (4, 0, 0).
+        public static IEnumerable<object> MeshPartsReadAtTheirOffsets(Lingolu game)
+        {
+            GraphicsDevice device = game.GraphicsDevice;
+            Vector3[] positions = { Vector3.Zero, Vector3.Zero, Vector3.Zero, new Vector3(10, 10, 0), new Vector3(12, 10, 0), new Vector3(10, 12, 0), new Vector3(-1, -1, 0), new Vector3(3, -1, 0), new Vector3(-1, 3, 0) };
+            VertexBuffer vertices = new VertexBuffer(device, VertexPositionColor.VertexDeclaration, positions.Length, BufferUsage.None);
+            vertices.SetData(positions.Select(p => new VertexPositionColor(p, Color.White)).ToArray());
+            IndexBuffer indices = new IndexBuffer(device, IndexElementSize.SixteenBits, 6, BufferUsage.None);
+            indices.SetData(new short[] { 0, 1, 2, 0, 1, 2 });
+            ModelBone root = new ModelBone { Index = 0, Transform = Matrix.Identity };
+            ModelBone moved = new ModelBone { Index = 1, Transform = Matrix.CreateTranslation(4, 0, 0), Parent = root };
+            root.AddChild(moved);
+            List<ModelMesh> meshes = new List<ModelMesh>();
+            foreach (int[] part in new[] { new[] { 6, 0 }, new[] { 3, 3 } })
+            {
+                ModelMeshPart meshPart = new ModelMeshPart { VertexBuffer = vertices, IndexBuffer = indices, VertexOffset = part[0], StartIndex = part[1], NumVertices = 3, PrimitiveCount = 1 };
+                meshes.Add(new ModelMesh(device, new List<ModelMeshPart> { meshPart }) { ParentBone = meshes.Count == 0 ? root : moved, BoundingSphere = BoundingSphere.CreateFromPoints(positions.Skip(part[0]).Take(3)) });
+            }
+            AddAsset(game, "offsetParts", new Model(device, new List<ModelBone> { root, moved }, meshes) { Root = root });
+            Dynob dynob = Create("offsetParts", "<Property class='BoolProperty' name='vrFishtank' value='false' />",
+                "<Module class='PhysicModel' name='physic'><Parameter name='ModelName' type='string' value='offsetParts' /></Module>" +
+                "<Module class='ModelEmitterModule' name='emitter'><Parameter name='ModelName' type='string' value='offsetParts' /></Module>");
+
+            Vector3[] expected = positions.Skip(6).Concat(positions.Skip(3).Take(3).Select(p => p + new Vector3(4, 0, 0))).ToArray();
+            PhysicModel physic = (PhysicModel)dynob.GetModuleByName("physic");
+            Assert.Equal(expected, physic.VertexBuffer);
+            Assert.Equal(expected, ((ModelEmitterModule)dynob.GetModuleByName("emitter")).VertexBuffer);
+
+            // The bounding sphere holds both meshes.
+            BoundingSphere sphere = physic.GetBoundingSphere();
+            for (int i = 0; i < expected.Length; i += 3)
+            {
+                Vector3 centroid = (expected[i] + expected[i + 1] + expected[i + 2]) / 3;
+                Assert.Equal(ContainmentType.Contains, sphere.Contains(Vector3.Transform(centroid, physic.GetTransform())));
+            }
+
+            // Drawn in clip space, mesh A fills the target.
+            XnaModelShape shape = new XnaModelShape { Material = new ColorMaterial() };
+            shape.Material.Initialize(SceneManager.Instance.Effects["Neon"]);
+            shape.Initialize(game.Content, DynobFactory.Instance.GraphicsManager, "offsetParts");
+            RenderTarget2D target = new RenderTarget2D(device, 4, 4);
+            device.SetRenderTarget(target);
+            device.Clear(Color.Black);
+            device.RasterizerState = RasterizerState.CullNone;
+            device.DepthStencilState = DepthStencilState.None;
+            new BasicEffect(device).CurrentTechnique.Passes[0].Apply();
+            shape.Draw(DynobFactory.Instance.GraphicsManager);
+            device.SetRenderTarget(null);
+            Color[] pixels = new Color[16];
+            target.GetData(pixels);
+            Assert.Equal(Color.White, pixels[5]);
+            yield break;
+        }
+
+        // A red model at alpha 0.5 with an opaque offscreen copy; a RayLine model with a wafting
+        // property; a neon model with no color.
+        public static IEnumerable<object> ModelsDrawWithTheirEffects(Lingolu game)
+        {
+            string[][] models =
+            {
+                new[] { "seeThrough", "<Property class='Vector3Property' name='color' value='1, 0, 0' /><Property class='FloatProperty' name='alpha' value='0.5' />", "<Parameter name='OffscreenModel' type='string' value='sphere' />" },
+                new[] { "waftingRay", "<Property class='BoolProperty' name='wafting' value='true' />", "<Parameter name='Effect' type='string' value='RayLine' />" },
+                new[] { "colorless", "", "<Parameter name='Effect' type='string' value='neon' />" },
+            };
+            foreach (string[] model in models)
+            {
+                Dynob dynob = Create(model[0], model[1], "<Module class='ModelModule' name='model'><Parameter name='ModelName' type='string' value='sphere' />" + model[2] + "</Module>");
+                ModelModule module = (ModelModule)dynob.GetModuleByName("model");
+                module.Draw(DynobFactory.Instance.GraphicsManager, null);
+                if (model[0] == "seeThrough")
+                {
+                    Assert.Equal(new Vector4(1, 0, 0, 0.5f), ((ColorMaterial)module.XnaModel.Material).Color);
+                }
+            }
+            yield break;
+        }
+
+        public static IEnumerable<object> SpriteParticlesNeedNoTexture(Lingolu game)
+        {
+            DynobFactory.Instance.AddBlueprint(XElement.Parse(@"<Dynob name='sparks'>
+                <PropertyList><Property class='Vector2Property' name='position' value='0.5, 0.5' /></PropertyList>
+                <ModuleList><Module class='SpriteParticleModule' name='sparks'>
+                  <Parameter name='minNumParticles' type='int' value='2' /><Parameter name='maxNumParticles' type='int' value='2' />
+                  <Parameter name='minLifetime' type='float' value='100' /><Parameter name='maxLifetime' type='float' value='100' />
+                  <Parameter name='howManyEffects' type='int' value='1' />
+                </Module></ModuleList></Dynob>"));
+            Dynob sparks = DynobFactory.Instance.Create("sparks");
+            sparks.Initialize();
+            SpriteParticleModule module = (SpriteParticleModule)sparks.GetModuleByName("sparks");
+            module.Update(10);
+            Assert.True(module.Active);
+            module.Draw(DynobFactory.Instance.GraphicsManager, null);
+            yield break;
+        }
+
+        /// <summary>
+        /// A dynob at the centre of the world, unscaled, with the given properties and modules.
+        /// </summary>
+        private static Dynob Create(string name, string properties, string modules)
+        {
+            DynobFactory.Instance.AddBlueprint(XElement.Parse("<Dynob name='" + name + "'><PropertyList>" +
+                "<Property class='Vector3Property' name='position' value='0.5, 0.5, 0.5' /><Property class='QuaternionProperty' name='rotation' value='0, 0, 0' />" +
+                "<Property class='Vector3Property' name='scale' value='1, 1, 1' />" + properties + "</PropertyList><ModuleList>" + modules + "</ModuleList></Dynob>"));
+            Dynob dynob = DynobFactory.Instance.Create(name);
+            dynob.Initialize();
+            return dynob;
+        }
+
+        /// <summary>
+        /// Content loads the asset from now on. MonoGame 3.8.1's ContentManager keeps loaded
+        /// assets in its protected LoadedAssets.
+        /// </summary>
+        private static void AddAsset(Lingolu game, string name, object asset)
+        {
+            Dictionary<string, object> assets = (Dictionary<string, object>)typeof(ContentManager).GetProperty("LoadedAssets", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(game.Content);
+            assets[name] = asset;
         }
     }
 }
