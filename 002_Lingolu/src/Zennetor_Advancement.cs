@@ -113,8 +113,8 @@ namespace Lingolu
 
         /// <summary>
         /// Does nothing when storage is disabled. It writes through the container given to
-        /// SetStorageContainer. FileMode.Create replaces any earlier file, and failures are dropped
-        /// silently.
+        /// SetStorageContainer or opened by LoadRankingData. FileMode.Create replaces any earlier
+        /// file, and failures are dropped silently.
         /// </summary>
         public void SaveRankingData()
         {
@@ -324,8 +324,9 @@ namespace Lingolu
 
         /// <summary>
         /// Returns false while no connected device is available yet, so the caller can try again.
-        /// It returns true once loading is done or storage has been turned off. Any open or read
-        /// failure disables storage, leaving the in-memory rankings as they were.
+        /// It returns true once loading is done or storage has been turned off. A missing file (the
+        /// first run) loads nothing and keeps storage on; any other open or read failure disables
+        /// storage. Either way the in-memory rankings stay as they were.
         /// </summary>
         public bool LoadRankingData()
         {
@@ -349,7 +350,12 @@ namespace Lingolu
                 try
                 {
                     container = OpenContainer(m_storageDevice, "Lingolu");
+                    // SaveRankingData writes through the same container.
+                    m_storageContainer = container;
                     stream = container.OpenFile(m_filename, FileMode.Open, FileAccess.Read);
+                }
+                catch (FileNotFoundException)
+                {
                 }
                 catch
                 {

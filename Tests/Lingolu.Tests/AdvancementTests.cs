@@ -127,5 +127,33 @@ namespace Lingolu.Tests
                 Assert.Equal(33f, nextRun.RankingData.Time[7]);
             }
         }
+
+        private static Advancement LoadRankingData()
+        {
+            Advancement advancement = new Advancement();
+            Assert.True(advancement.SelectDevice());
+            Stopwatch watch = Stopwatch.StartNew();
+            while (!advancement.LoadRankingData())
+            {
+                Assert.True(watch.ElapsedMilliseconds < 5000, "no device selected");
+                Thread.Sleep(10);
+            }
+            return advancement;
+        }
+
+        // LoadRankingData on a first run finds no file and keeps storage on; what is saved then,
+        // the next run loads.
+        [Fact]
+        public void LoadRankingDataKeepsRankingsAcrossRuns()
+        {
+            Advancement firstRun = LoadRankingData();
+            Assert.True(firstRun.EnabaleStorage);
+            firstRun.SetNewRanking(7, 2, 33f);
+            firstRun.SaveRankingData();
+
+            Advancement nextRun = LoadRankingData();
+            Assert.Equal(2, nextRun.RankingData.Ranking[7]);
+            Assert.Equal(33f, nextRun.RankingData.Time[7]);
+        }
     }
 }
