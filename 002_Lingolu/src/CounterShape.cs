@@ -12,7 +12,7 @@ namespace Lingolu
     public class CounterShape : XnaModelShape
     {
         private Texture2D[] m_digitTexture=new Texture2D[10];
-        private int currentNumber;
+        private int currentNumber=-1;
 
         public void Initialize(ContentManager content, GraphicsDeviceManager graphics)
         {

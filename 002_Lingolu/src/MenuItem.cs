@@ -151,6 +151,7 @@ namespace Lingolu
             // angle 0 this gives (0, 0, 0.1).
             m_translation = Vector3.Transform(m_startPosition,
                 Matrix.CreateFromAxisAngle(Vector3.UnitY, angle) * Matrix.CreateScale(1.3f, 1f, 1f));
+            m_alpha = alpha;
 
             (m_planeShape.Material as FlatTextureMaterial).Color = new Vector4(m_color, m_alpha);
             (m_frameShape.Material as ColorMaterial).Color = new Vector4(m_color, m_alpha);
@@ -167,9 +168,8 @@ namespace Lingolu
             // Models are authored 100 times too large, so a Scale of 1 draws them at 0.01.
             var transform = Matrix.CreateScale(m_scale * 0.01f);
             transform *= Matrix.CreateTranslation(m_translation);
-            // The glow shape's transform is never set here, so it stays at whatever its shape
-            // keeps.
             m_frameShape.Transform = transform;
+            m_frameGlowShape.Transform = transform;
             m_planeShape.Transform = transform;
             SceneManager.Instance.EnqueShape(m_frameShape);
             SceneManager.Instance.EnqueShape(m_frameGlowShape);
@@ -569,7 +569,7 @@ namespace Lingolu
                         // On the last level the state just below this one in the stack is
                         // deactivated, so leaving this level skips past it too. This needs at
                         // least two states in the stack.
-                        m_gameState.ElementAt(m_gameState.Count - 2).Active = false;
+                        m_gameState.ElementAt(1).Active = false;
                     }
                     else
                     {

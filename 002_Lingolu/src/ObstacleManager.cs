@@ -229,6 +229,7 @@ namespace Lingolu
 					case "devil":
 						{
 							Vector3 obPos = Vector3.Transform (((Vector3Property)obstacle.GetPropertyByName ("position")).Value, m);
+							VRFishtankScale (obstacle, ref obPos);
 
 							// Set special sound effect for near-by devil
 							Vector3 distancenew = playerPos - obPos;
@@ -242,7 +243,6 @@ namespace Lingolu
 							// burning, the devil volume is held at 0.5 or more.
 							if (burning.Value == false)
 							{
-								VRFishtankScale (obstacle, ref obPos);
 								var obstacleRadius = 0.5f * ((Vector3Property)obstacle.GetPropertyByName("scale")).Value.X;
 								if (distancenewl < obstacleRadius + terrainthickness)
 								{

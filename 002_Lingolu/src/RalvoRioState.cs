@@ -57,6 +57,8 @@ namespace Lingolu
 			// A last time of 0 means "no previous frame", so the first Update after a start gets a
 			// delta of 0.
 			m_lastTime = 0;
+			m_runningTime = 0;
+			m_shakeEffect = true;
 
 			m_waitAButtonUp = true;
 			m_waitBButtonUp = true;
@@ -128,7 +130,7 @@ namespace Lingolu
 			
 			m_alpha.Value = Extensions.Bias(rebounceTime, 0.2f);
 
-			// Shown only once, when the fade has ended. m_shakeEffect blocks any repeat.
+			// Shown once per start, when the fade has ended. m_shakeEffect blocks any repeat.
 			if ((m_runningTime > fadeDuration) && m_shakeEffect)
 			{
 				m_infoDialogId = GuiManager.Instance.ShowDialog("http://www.studio.example  -  Brings Virtual Reality to your Home", new Vector3(0.0f,-0.125f,0.0f));

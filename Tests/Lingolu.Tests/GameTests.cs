@@ -28,6 +28,10 @@ namespace Lingolu.Tests
         [InlineData(nameof(ToriCountInIdOrder))]
         [InlineData(nameof(ObstaclesActByKind))]
         [InlineData(nameof(FinishTimeGivesGrade))]
+        [InlineData(nameof(LastLevelLeavesTheStateBelow))]
+        [InlineData(nameof(DevilHitsWhereItIsDrawn))]
+        [InlineData(nameof(CounterShowsAFirstZero))]
+        [InlineData(nameof(MenuGlowFollowsItsFrame))]
         public void InGame(string scenario)
         {
             GameHost.Run(scenario);
@@ -180,6 +184,30 @@ namespace Lingolu.Tests
             yield break;
         }
 
+        // A devil drawn at a fishtank scale of 0.5 burns the player where it is drawn, not where
+        // it would be unscaled.
+        public static IEnumerable<object> DevilHitsWhereItIsDrawn(Lingolu game)
+        {
+            int level = GameHost.FreeLevelId();
+            Vector3 devil = new Vector3(0.5f, 0.8f, 0.5f);
+            GameHost.AddInstance("devil", level, devil);
+            ObstacleManager obstacles = new ObstacleManager();
+            obstacles.LoadAllObstacles(level);
+            ((FloatProperty)obstacles.ObstacleList[0].GetPropertyByName("vrFishtankScale")).Value = 0.5f;
+            Dynob player = DynobFactory.Instance.Create("player");
+            player.Initialize();
+            Vector3Property position = (Vector3Property)player.GetPropertyByName("position");
+
+            position.Value = devil;
+            Assert.False(obstacles.CollisionTest(player));
+            Matrix m = ((MatrixProperty)GlobalProperties.Instance.GetPropertyByName("toRealWorldPosition")).Value;
+            Vector3 drawn = Vector3.Transform(devil, m);
+            position.Value = Vector3.Transform(new Vector3(drawn.X * 0.5f, drawn.Y * 0.5f, drawn.Z), Matrix.Invert(m));
+            Assert.True(obstacles.CollisionTest(player));
+            Assert.True(((BoolProperty)player.GetPropertyByName("burning")).Value);
+            yield break;
+        }
+
         // Target times A 3 s, B 5 s, C 8 s; a torus a short flight ahead of the player's start.
         // The runs go from the worst grade to the best, since a level keeps its best.
         public static IEnumerable<object> FinishTimeGivesGrade(Lingolu game)
@@ -210,13 +238,60 @@ namespace Lingolu.Tests
             yield break;
         }
 
+        // Clearing the last level with the menu beneath it leaves the menu; the level stays to
+        // show its result.
+        public static IEnumerable<object> LastLevelLeavesTheStateBelow(Lingolu game)
+        {
+            int level = GameHost.FreeLevelId();
+            Dynob probe = DynobFactory.Instance.Create("player");
+            Vector3 heading = Vector3.Transform(Vector3.UnitX, ((QuaternionProperty)probe.GetPropertyByName("rotation")).Value);
+            GameHost.AddInstance("torus", level, ((Vector3Property)probe.GetPropertyByName("position")).Value + heading * 0.01f);
+            GameState menu = new GameState();
+            Stack<GameState> stack = new Stack<GameState>(new[] { menu });
+            LingoluLevelState state = StartLevel(game, level, 0, stack);
+            stack.Push(state);
+
+            GameHost.Hold(Keys.Space);
+            for (float t = 1010; t < 2000; t += 10)
+            {
+                state.Update(t);
+            }
+            Assert.False(menu.Active);
+            Assert.True(state.Active);
+            yield break;
+        }
+
+        // The level's counter starts at its time limit; one whose first number is 0 shows it too.
+        public static IEnumerable<object> CounterShowsAFirstZero(Lingolu game)
+        {
+            CounterShape counter = new CounterShape();
+            counter.Initialize(game.Content, DynobFactory.Instance.GraphicsManager);
+            counter.UpdateCounter(0, 0f);
+            Assert.NotNull(((DoubleFlatTextureMaterial)counter.Material).LeftTexture);
+            Assert.NotNull(((DoubleFlatTextureMaterial)counter.Material).RightTexture);
+            yield break;
+        }
+
+        // A menu item drawn away from the origin and scaled draws its glow with its frame.
+        public static IEnumerable<object> MenuGlowFollowsItsFrame(Lingolu game)
+        {
+            MenuItem item = new MenuItem();
+            item.Initialize(game.Content, null);
+            item.Translation = new Vector3(0.1f, 0.2f, 0.3f);
+            item.Scale = new Vector3(1.5f);
+            item.Draw(null, null);
+            Func<string, Matrix> transform = name => ((XnaModelShape)typeof(MenuItem).GetField(name, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(item)).Transform;
+            Assert.Equal(transform("m_frameShape"), transform("m_frameGlowShape"));
+            yield break;
+        }
+
         /// <summary>
         /// Space starts the level at 1000 ms; the player then waits for waitMs.
         /// </summary>
-        private static LingoluLevelState StartLevel(Lingolu game, int level, int waitMs)
+        private static LingoluLevelState StartLevel(Lingolu game, int level, int waitMs, Stack<GameState> stack = null)
         {
             LingoluLevelState state = new LingoluLevelState(30) { LevelId = level, ATargetTime = 3, BTargetTime = 5, CTargetTime = 8 };
-            state.Initialize(game.Content, new List<LevelDesc>(), new Stack<GameState>(new[] { new GameState(), new GameState() }));
+            state.Initialize(game.Content, new List<LevelDesc>(), stack ?? new Stack<GameState>(new[] { new GameState(), new GameState() }));
             GameHost.Hold();
             state.Update(990);
             GameHost.Hold(Keys.Space);
