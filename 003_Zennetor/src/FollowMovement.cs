@@ -45,7 +45,11 @@ namespace Zennetor
             if (deltaTime < 100.0f && m_followPosition != null)
             {
                 Vector3 towardsVector = m_followPosition.Value - m_position.Value;
-                towardsVector.Normalize();
+                // On the followed position itself there is no direction, and no step is taken.
+                if (towardsVector != Vector3.Zero)
+                {
+                    towardsVector.Normalize();
+                }
                 // The step is scaled to a 16.6 unit frame. At speed 10 and deltaTime 33.2 it moves
                 // 0.001 * 10 * 2 = 0.02 units.
                 Vector3 moveVector = towardsVector * 0.001f * m_speed.Value * (deltaTime / 16.6f);
@@ -62,6 +66,12 @@ namespace Zennetor
                         // compared with 0.01.
                         if ( avoidVector.LengthSquared() < 0.01f )
                         {
+                            // Followers on the same spot have no direction between them and
+                            // are pushed apart along X.
+                            if (avoidVector == Vector3.Zero)
+                            {
+                                avoidVector = Vector3.UnitX;
+                            }
                             avoidVector.Normalize();
 
                             // The push direction is turned about Z by up to 0.7 radians either

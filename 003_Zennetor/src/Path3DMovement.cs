@@ -64,14 +64,19 @@ namespace Zennetor
     }
 
     /// <summary>
-    /// Only the axis curves are cloned; the rotation curve and the last segment are not carried
-    /// into the copy.
+    /// The axis curves are cloned and the rotation keys copied into a curve of the copy's own.
     /// </summary>
     public Path3DMovement(Path3DMovement original) : base(original)
     {
       m_xPath = original.m_xPath.Clone();
       m_yPath = original.m_yPath.Clone();
       m_zPath = original.m_zPath.Clone();
+      m_rotCurve.IsClosed = original.m_rotCurve.IsClosed;
+      foreach (QuatCurveSegment segment in original.m_rotCurve.QuaternionCurve)
+      {
+        m_lastSegment = new QuatCurveSegment(segment.Q, segment.Time);
+        m_rotCurve.AddQuatCurveSegment(m_lastSegment);
+      }
     }
 
     /// <summary>
@@ -161,6 +166,16 @@ namespace Zennetor
       xml.RemoveNodes();
       IFormatProvider formatter = CultureInfo.InvariantCulture.NumberFormat;
 
+      // The loaded Active flag is kept.
+      foreach (InstanceParameter parameter in m_initialParameterList)
+      {
+        XElement el = new XElement("Parameter");
+        el.SetAttributeValue("type", "bool");
+        el.SetAttributeValue("name", parameter.name);
+        el.SetAttributeValue("value", parameter.value);
+        xml.Add(el);
+      }
+
       int index = 0;
       foreach (CurveKey key in m_xPath.Keys)
       {
@@ -176,6 +191,16 @@ namespace Zennetor
         index++;
       }
       
+      // A closed curve is marked before its keys, so their tangents are computed closed.
+      if (m_rotCurve.IsClosed)
+      {
+        XElement el = new XElement("Parameter");
+        el.SetAttributeValue("type", "bool");
+        el.SetAttributeValue("name", "RotationCurveClosed");
+        el.SetAttributeValue("value", "true");
+        xml.Add(el);
+      }
+
       // Each rotation segment is written as a key followed by its time, the order AddParameter
       // needs to pair them.
       foreach (QuatCurveSegment segment in m_rotCurve.QuaternionCurve)

@@ -144,15 +144,22 @@ namespace Zennetor
             float lastTime = m_quatCurve.Last().Time;
             time %= lastTime;
 
+            // Up to the first key the rotation holds at it.
+            float firstTime = m_quatCurve[0].Time;
+            if (time <= firstTime)
+            {
+                return m_quatCurve[0].Q;
+            }
+
             if (count == 2)
             {
                 if (m_linear)
                 {
-                    return Quaternion.Slerp(m_quatCurve[0].Q, m_quatCurve[1].Q, time / lastTime);
+                    return Quaternion.Slerp(m_quatCurve[0].Q, m_quatCurve[1].Q, (time - firstTime) / (lastTime - firstTime));
                 }
                 else
                 {
-                    return Squad(m_quatCurve[0], m_quatCurve[1], time / lastTime);
+                    return Squad(m_quatCurve[0], m_quatCurve[1], (time - firstTime) / (lastTime - firstTime));
                 }
             }
 

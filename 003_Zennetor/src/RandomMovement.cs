@@ -147,9 +147,10 @@ namespace Zennetor
         {
             m_Name = "randomMovement";
             m_XValue = original.XValue.Clone();
-            // The copy gets its own axis modifiers. parameterList is not copied, so it starts
-            // empty.
+            // The copy gets its own axis modifiers and its own list of the same level
+            // descriptions.
             m_YValue = original.m_YValue.Clone();
+            parameterList = new List<LinearGrammerModifierDesc>(original.parameterList);
         }
 
         public override Modifier Clone()
