@@ -238,8 +238,11 @@ namespace Zennetor
                         }
                     }
 
-                    // If the class cannot be resolved, mod is null here and AddModifier throws
-                    // when it calls Register.
+                    // A class that cannot be resolved adds no modifier, as for properties.
+                    if (mod == null)
+                    {
+                        return;
+                    }
                     dynob.AddModifier(mod);
                     // Modifiers from the blueprint are initialized later by Dynob.Initialize; this
                     // one is initialized at once.
@@ -350,8 +353,11 @@ namespace Zennetor
                         mod.AddParameter(InstanceParameter.GetParameter(param, dynob));
                     }
                 }
-                // Added even when null, which makes AddModifier throw on Register.
-                dynob.AddModifier(mod);
+                // A class that cannot be resolved adds no modifier, as for properties.
+                if (mod != null)
+                {
+                    dynob.AddModifier(mod);
+                }
             });
             
             Dictionary<string, ICondition> conditions = dynob.ConditionList;
