@@ -48,6 +48,7 @@ namespace Zennetor
         StereoViewMode StereoMode { get; set; }
         Camera Camera { get; set; }
         PresentationParameters PresentationParameters { get; }
+        GameWindow Window { get; }
         #endregion
               
         void GraphicsDeviceReset(Object sender, EventArgs e);

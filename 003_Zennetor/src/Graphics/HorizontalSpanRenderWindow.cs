@@ -1,6 +1,5 @@
 using System;
-using System.Drawing;
-using System.Windows.Forms;
+using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
 
 namespace Zennetor.Graphics
@@ -32,10 +31,9 @@ namespace Zennetor.Graphics
         public HorizontalSpanRenderWindow(IVRApp game)
             : base(game)
         {
-            m_mainWin.StartPosition = FormStartPosition.Manual;
-            m_mainWin.Location = new Point(0, 0);
-            m_mainWin.Height = this.m_height;
-            m_mainWin.Width = this.m_width;
+            // The game window takes the back buffer size, which the game sets from m_width and
+            // m_height.
+            m_game.Window.Position = new Point(0, 0);
             // Each eye sees half the window width, so the aspect ratio uses half of m_width;
             // 1920x1080 gives 960/1080, about 0.89.
             m_game.Camera.AspectRatio = this.m_width * 0.5f / this.m_height;
@@ -55,12 +53,9 @@ namespace Zennetor.Graphics
             m_defaultViewport = m_game.GraphicsDevice.Viewport;
 
             // Set main window attributes (borderless and at 0,0)
-            m_mainWin.Location = new Point(0, 0);
+            m_game.Window.Position = new Point(0, 0);
 
-            m_mainWin.ControlBox = false;
-            m_mainWin.SizeGripStyle = SizeGripStyle.Hide;
-
-            m_mainWin.FormBorderStyle = FormBorderStyle.None;
+            m_game.Window.IsBorderless = true;
 
             // Setup the default viewports
             m_leftViewport = m_defaultViewport;
@@ -96,20 +91,14 @@ namespace Zennetor.Graphics
             m_game.Camera.AspectRatio = (float)this.m_width / (float)this.m_height;
             m_game.Camera.UpdateProjectionMatrix();
 
-            m_game.GraphicsDevice.RenderState.DepthBufferEnable = true;
-            m_game.GraphicsDevice.RenderState.DepthBufferWriteEnable = true;
-            m_game.GraphicsDevice.SamplerStates[0].AddressU = TextureAddressMode.Wrap;
-            m_game.GraphicsDevice.SamplerStates[0].AddressV = TextureAddressMode.Wrap;
+            // Each eye's viewport is split again from the new size.
+            m_leftViewport = new Viewport(0, 0, this.m_width, this.m_height);
+            m_rightViewport = new Viewport(this.m_width, 0, this.m_width, this.m_height);
 
-            // Alpha testing discards pixels whose alpha is 128 or less, so cut-out textures draw
-            // without sorting.
-            m_game.GraphicsDevice.RenderState.ReferenceAlpha = 128;
-            m_game.GraphicsDevice.RenderState.AlphaFunction = CompareFunction.Greater;
-
-            // The window is resized to both halves side by side, m_width * 2, so it keeps covering
-            // the full backbuffer.
-            m_mainWin.Height = this.m_height;
-            m_mainWin.Width = this.m_width * 2;
+            // Depth test and write on, textures wrapped in U and V. The device has no alpha test
+            // state; the window already covers the whole back buffer.
+            m_game.GraphicsDevice.DepthStencilState = DepthStencilState.Default;
+            m_game.GraphicsDevice.SamplerStates[0] = SamplerState.LinearWrap;
         }
 
         /// <summary>
