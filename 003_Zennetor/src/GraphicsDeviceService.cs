@@ -46,6 +46,7 @@ namespace Zennetor
             parameters.BackBufferHeight = Math.Max(height, 1);
             parameters.BackBufferFormat = SurfaceFormat.Color;
             parameters.DepthStencilFormat = DepthFormat.Depth24;
+            parameters.DeviceWindowHandle = windowHandle;
             
             graphicsDevice = new GraphicsDevice(GraphicsAdapter.DefaultAdapter,
                                                       GraphicsProfile.HiDef,
@@ -55,8 +56,8 @@ namespace Zennetor
 
         /// <summary>
         /// The old device is disposed before the new one is made. The caller's parameters object
-        /// gets its format, depth and window handle changed. The argument hides the field, so
-        /// ResetDevice still uses the parameters from construction. No events are raised here.
+        /// gets its format, depth and window handle changed, and ResetDevice uses it from then on.
+        /// No events are raised here.
         /// </summary>
         public void RecreateDevice(IntPtr windowHandle, PresentationParameters parameters)
         {
@@ -66,6 +67,7 @@ namespace Zennetor
             parameters.BackBufferFormat = SurfaceFormat.Color;
             parameters.DepthStencilFormat = DepthFormat.Depth24;
             parameters.DeviceWindowHandle = windowHandle;
+            this.parameters = parameters;
             
             graphicsDevice = new GraphicsDevice(GraphicsAdapter.DefaultAdapter,
                                                       GraphicsProfile.HiDef,
@@ -125,15 +127,17 @@ namespace Zennetor
 
 
         /// <summary>
-        /// Resets the graphics device with the stored presentation parameters.
+        /// Resets the graphics device with the stored presentation parameters at the new size.
         /// </summary>
         public void ResetDevice(int width, int height)
         {
-            // Raises DeviceResetting, resets with the parameters stored at construction, then
-            // raises DeviceReset.
+            // Raises DeviceResetting, resets with the stored parameters at the new size (at least
+            // 1x1, as at construction), then raises DeviceReset.
             if (DeviceResetting != null)
                 DeviceResetting(this, EventArgs.Empty);
 
+            parameters.BackBufferWidth = Math.Max(width, 1);
+            parameters.BackBufferHeight = Math.Max(height, 1);
             graphicsDevice.Reset(parameters);
 
             if (DeviceReset != null)

@@ -186,11 +186,12 @@ namespace Zennetor
 
     /// <summary>
     /// Builds shapes only for dialogs that still have none, so calling this every frame does no
-    /// repeat work.
+    /// repeat work. The dialogs are read under the lock that ShowDialog and HideDialog take.
     /// </summary>
     public void CreateWidgets(GraphicsDeviceManager graphics, Camera camera)
     {
 
+      lock (m_lock)
       for (int i = 0; i < m_widgets.Count; i++)
       {
         KeyValuePair<int,DialogDesc> d2 = m_widgets.ElementAt(i);
@@ -262,11 +263,12 @@ namespace Zennetor
             SceneManager.Instance.EnqueShape(d.Value.Shape);
           }
         }
-      }
 
-      // Disposal happens after the shapes are queued, outside the lock.
-      m_disposeList.ForEach((t) => { t.Dispose(); });
-      m_disposeList.Clear();
+        // Disposal happens after the shapes are queued, under the lock that HideDialog takes to
+        // add to the list.
+        m_disposeList.ForEach((t) => { t.Dispose(); });
+        m_disposeList.Clear();
+      }
     }
 
 

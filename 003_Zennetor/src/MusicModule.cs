@@ -49,9 +49,8 @@ namespace Zennetor
 					Rectangle rect = new Rectangle();
 					rect.X = (int)m_spritePosition.X;
 					rect.Y = (int)m_spritePosition.Y;
-					// Height takes tSize.X and Width takes tSize.Y.
-					rect.Height = (int)tSize.X;
-					rect.Width = (int)tSize.Y;
+					rect.Height = (int)tSize.Y;
+					rect.Width = (int)tSize.X;
 					
 					float rot = 0;
 					

@@ -214,7 +214,7 @@ namespace Zennetor
                 m_jointFinalMatrices[i] = m_jointAnimationMatrices[i];
 
             }
-            // The texture is rebuilt from the final matrices on every Animate call.
+            // The texture is refilled from the final matrices on every Animate call.
             UpdateJointTexture();
 
             foreach (SkinnedMeshShape meshShape in m_meshes)
@@ -258,8 +258,9 @@ namespace Zennetor
                 jointData[index++] = m_jointFinalMatrices[i].M44;
             }
 
-            // 4 cols per joint, each pixel holds one matrix row as four 32-bit floats
-            m_jointsTexture = new Texture2D(m_graphic, 4, jointCount, false, SurfaceFormat.Vector4);
+            // 4 cols per joint, each pixel holds one matrix row as four 32-bit floats; made once
+            // and refilled on later calls.
+            if (m_jointsTexture == null) m_jointsTexture = new Texture2D(m_graphic, 4, jointCount, false, SurfaceFormat.Vector4);
 
             // The data length must equal 4 × jointCount texels × 4 floats, which matches jointData
             // exactly.

@@ -115,9 +115,9 @@ namespace Zennetor
       else
       {
         // Measured text plus the border on both sides. For example, text 100x20 with border (4,2)
-        // gives 108x24, with fractions truncated.
-        textureWidth = (int)( requiredSize.X + m_border.X*2 );
-        textureHeight = (int)( requiredSize.Y + m_border.Y*2 );
+        // gives 108x24, with fractions truncated; empty text without a border still gives 1x1.
+        textureWidth = System.Math.Max( (int)( requiredSize.X + m_border.X*2 ), 1 );
+        textureHeight = System.Math.Max( (int)( requiredSize.Y + m_border.Y*2 ), 1 );
       }
 
       // Scales proportionally so the result fits the back buffer, checking width first and then

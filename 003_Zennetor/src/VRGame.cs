@@ -187,13 +187,13 @@ namespace Zennetor
             m_graphicsManager = new GraphicsDeviceManager(this);
             
 
-            // HorizontalSpan and FieldInterlaced share one window type, and so do Anaglyph and
-            // LineInterlaced. Any other enum value leaves m_renderWindow null, and the back buffer
-            // setup below then throws.
+            // HorizontalSpan, Anaglyph and LineInterlaced share one window type, as in SetViewMode.
+            // Any other enum value leaves m_renderWindow null, and the back buffer setup below
+            // then throws.
             switch (m_stereoMode)
             {
                 case StereoViewMode.HorizontalSpan:                                        
-                    m_renderWindow = new FieldInterlacedRenderWindow(this);
+                    m_renderWindow = new LineInterlacedRenderWindow(this);
                     break;
                 case StereoViewMode.LineInterlaced:                    
                     m_renderWindow = new LineInterlacedRenderWindow(this);
@@ -240,9 +240,9 @@ namespace Zennetor
         public void SetViewMode(StereoViewMode viewMode)
         {
 
-            // The field is set directly, then again through StereoMode in each case. For
-            // FieldInterlaced and LineInterlaced only this first assignment takes effect, and the
-            // window and camera mode stay unchanged.
+            // The field is set directly, then again through StereoMode in each case. For a mode
+            // without a case only this first assignment takes effect, and the window and camera
+            // mode stay unchanged.
             m_stereoMode = viewMode;
 
             switch (viewMode)
@@ -265,10 +265,22 @@ namespace Zennetor
                     break;
                 case StereoViewMode.HorizontalSpan:
                     Camera.StereoMode = StereoViewMode.HorizontalSpan;
-                    // Here HorizontalSpan uses the line interlaced window, while the constructor
-                    // uses the field interlaced one for the same mode.
+                    // HorizontalSpan uses the line interlaced window, whose shader draws the eyes
+                    // side by side in this mode.
                     RenderWindow = new LineInterlacedRenderWindow(this);
                     StereoMode = StereoViewMode.HorizontalSpan;
+                    RenderWindow.Initialize();
+                    break;
+                case StereoViewMode.FieldInterlaced:
+                    Camera.StereoMode = StereoViewMode.FieldInterlaced;
+                    RenderWindow = new FieldInterlacedRenderWindow(this);
+                    StereoMode = StereoViewMode.FieldInterlaced;
+                    RenderWindow.Initialize();
+                    break;
+                case StereoViewMode.LineInterlaced:
+                    Camera.StereoMode = StereoViewMode.LineInterlaced;
+                    RenderWindow = new LineInterlacedRenderWindow(this);
+                    StereoMode = StereoViewMode.LineInterlaced;
                     RenderWindow.Initialize();
                     break;
                 default:
@@ -345,6 +357,9 @@ namespace Zennetor
                 m_renderWindow.Height = 720;
                 m_renderWindow.Width = 1280;
             }
+            // The device's back buffer takes the same size.
+            e.GraphicsDeviceInformation.PresentationParameters.BackBufferWidth = m_renderWindow.Width;
+            e.GraphicsDeviceInformation.PresentationParameters.BackBufferHeight = m_renderWindow.Height;
 
             // If multisample buffer is requested, set the number of
             // multisamples and a quality level.
@@ -426,10 +441,12 @@ namespace Zennetor
             {
 
                 // base.BeginDraw and EndDraw call Game's own versions, because this class turns
-                // its overrides into no-ops.
-                base.BeginDraw();
-                m_renderWindow.Draw();
-                base.EndDraw();
+                // its overrides into no-ops. A device that cannot draw skips the frame.
+                if (base.BeginDraw())
+                {
+                    m_renderWindow.Draw();
+                    base.EndDraw();
+                }
 
               
                 // We can now ensure that the game state has been updated..
@@ -490,7 +507,8 @@ namespace Zennetor
         protected override void Draw(GameTime gameTime)
         {
 
-            base.BeginDraw();
+            if (!base.BeginDraw())
+                return;
             // Clears to black with depth 1.0 and stencil 0 before any state, GUI or window draws.
             m_graphicsManager.GraphicsDevice.Clear(ClearOptions.Target | ClearOptions.DepthBuffer, new Color(0, 0, 0), 1.0f, 0);
 
@@ -542,11 +560,11 @@ namespace Zennetor
         //---------------------------------------------------------------------------
 
         /// <summary>
-        /// Callback function for Dispose; releases nothing.
+        /// Callback function for Dispose; the base releases the device, content and components.
         /// </summary>
         protected override void Dispose(bool disposing)
         {
-
+            base.Dispose(disposing);
         }
 
         //---------------------------------------------------------------------------

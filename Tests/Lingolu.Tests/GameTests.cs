@@ -37,6 +37,100 @@ namespace Lingolu.Tests
             GameHost.Run(scenario);
         }
 
+        [Theory]
+        [InlineData(nameof(ViewModesSwitchWindow))]
+        [InlineData(nameof(AlphaShapesDrawBlended))]
+        [InlineData(nameof(GraphicsResourcesOfPlainInput))]
+        [InlineData(nameof(DeviceServiceResetsToControlSize))]
+        [InlineData(nameof(BackBufferTakesWindowSize))]
+        public void InGameGraphics(string scenario)
+        {
+            GameHost.Run(scenario);
+        }
+
+        // Each mode gets its own window and camera mode, and the game draws frames through it.
+        public static IEnumerable<object> ViewModesSwitchWindow(Lingolu game)
+        {
+            yield return null;
+            foreach (StereoViewMode mode in new[] { StereoViewMode.FieldInterlaced, StereoViewMode.LineInterlaced })
+            {
+                game.SetViewMode(mode);
+                Assert.Equal(mode, game.Camera.StereoMode);
+                Assert.Equal(mode == StereoViewMode.FieldInterlaced ? typeof(FieldInterlacedRenderWindow) : typeof(LineInterlacedRenderWindow), game.RenderWindow.GetType());
+                yield return Frames(100);
+            }
+        }
+
+        public static IEnumerable<object> AlphaShapesDrawBlended(Lingolu game)
+        {
+            yield return null;
+            FlatTextureMaterial material = new FlatTextureMaterial();
+            material.Initialize(SceneManager.Instance.Effects["FlatTexture"]);
+            BlendProbe shape = new BlendProbe { Material = material };
+            SceneManager.Instance.EnqueAlphaShape(shape);
+            SceneManager.Instance.Draw(game.GraphicsManager, game.Camera, 0);
+            SceneManager.Instance.FrameEnd();
+            Assert.Same(BlendState.AlphaBlend, shape.Drawn);
+        }
+
+        // Text of no size still gives a texture; a skinned model animates into one joint texture.
+        public static IEnumerable<object> GraphicsResourcesOfPlainInput(Lingolu game)
+        {
+            yield return null;
+            TextToTexture.Instance.SetDynamicSize();
+            TextToTexture.Instance.Border = Vector2.Zero;
+            Assert.NotNull(TextToTexture.Instance.CreateDefaultGui("", Color.Blue, Color.Black));
+
+            SkinnedModel model = new SkinnedModel(game.GraphicsDevice) { JointMatrices = new[] { Matrix.Identity }, ColladaNode = new JointNode { Joint = "root" } };
+            model.JointNameIndexHash["root"] = 0;
+            model.Animate(0);
+            Texture2D joints = model.JointsTexture;
+            model.Animate(10);
+            Assert.Same(joints, model.JointsTexture);
+        }
+
+        // A control's device takes the control's window and size, and a recreated device's settings.
+        public static IEnumerable<object> DeviceServiceResetsToControlSize(Lingolu game)
+        {
+            yield return null;
+            GraphicsDeviceService service = GraphicsDeviceService.AddRef(game.Window.Handle, 200, 100);
+            try
+            {
+                Assert.Equal(game.Window.Handle, service.GraphicsDevice.PresentationParameters.DeviceWindowHandle);
+                service.ResetDevice(300, 150);
+                Assert.Equal(300, service.GraphicsDevice.PresentationParameters.BackBufferWidth);
+                Assert.Equal(150, service.GraphicsDevice.PresentationParameters.BackBufferHeight);
+                service.RecreateDevice(game.Window.Handle, new PresentationParameters { BackBufferWidth = 400, BackBufferHeight = 200, RenderTargetUsage = RenderTargetUsage.PreserveContents });
+                service.ResetDevice(400, 200);
+                Assert.Equal(RenderTargetUsage.PreserveContents, service.GraphicsDevice.PresentationParameters.RenderTargetUsage);
+            }
+            finally
+            {
+                service.Release(true);
+            }
+        }
+
+        // The device takes the size the game chose for its render window, whatever size was asked.
+        public static IEnumerable<object> BackBufferTakesWindowSize(Lingolu game)
+        {
+            yield return null;
+            game.GraphicsManager.PreferredBackBufferWidth = 800;
+            game.GraphicsManager.PreferredBackBufferHeight = 600;
+            game.GraphicsManager.ApplyChanges();
+            Assert.Equal(game.RenderWindow.Width, game.GraphicsDevice.PresentationParameters.BackBufferWidth);
+            Assert.Equal(game.RenderWindow.Height, game.GraphicsDevice.PresentationParameters.BackBufferHeight);
+        }
+
+        private class BlendProbe : BaseShape
+        {
+            public BlendState Drawn;
+
+            public override void Draw(GraphicsDeviceManager graphics)
+            {
+                Drawn = graphics.GraphicsDevice.BlendState;
+            }
+        }
+
         public static IEnumerable<object> StartReachesMainMenu(Lingolu game)
         {
             yield return ToMainMenu(game);

@@ -52,8 +52,7 @@ namespace Zennetor.Graphics
             m_rightSceneTexturePar = m_stereoShader.Parameters["txRight"];
             m_heightPar = m_stereoShader.Parameters["ySize"];
             m_isAnaglyphPar = m_stereoShader.Parameters["anaglyph"];
-            // The shader gets the height at initialization only; a later reset changes m_height
-            // without updating ySize.
+            // The shader gets the height here; a later reset sends it again.
             m_heightPar.SetValue(this.m_height);
             m_isAnaglyphPar.SetValue(m_game.GameSettings.anaglyph);
 
@@ -77,10 +76,19 @@ namespace Zennetor.Graphics
             m_height = m_game.GraphicsDevice.Viewport.Height;
 			m_game.Camera.AspectRatio = (float)m_width / (float)m_height;
             m_game.Camera.UpdateProjectionMatrix();
-			m_game.GraphicsDevice.DepthStencilState.DepthBufferEnable = true;
-			m_game.GraphicsDevice.DepthStencilState.DepthBufferWriteEnable = true;
-			m_game.GraphicsDevice.SamplerStates[0].AddressU = TextureAddressMode.Wrap;
-			m_game.GraphicsDevice.SamplerStates[0].AddressV = TextureAddressMode.Wrap;
+			// Depth test and write on, textures wrapped in U and V.
+			m_game.GraphicsDevice.DepthStencilState = DepthStencilState.Default;
+			m_game.GraphicsDevice.SamplerStates[0] = SamplerState.LinearWrap;
+			// A reset after Initialize rebuilds the eye targets and the shader height at the new
+			// size.
+			if (m_heightPar != null)
+			{
+				m_leftSceneRenderTarget.Dispose();
+				m_rightSceneRenderTarget.Dispose();
+				m_leftSceneRenderTarget = CreateRenderTarget();
+				m_rightSceneRenderTarget = CreateRenderTarget();
+				m_heightPar.SetValue(m_height);
+			}
         }
 		public override void UpdateStereo()
 		{

@@ -104,7 +104,9 @@ namespace Zennetor.Graphics
 			m_game.GraphicsDevice.DepthStencilState = DepthStencilState.Default;
 			m_game.GraphicsDevice.BlendState = BlendState.AlphaBlend;
 			
-			//Create render targets based the new width and height.
+			//Create render targets based the new width and height, releasing the previous ones.
+			m_leftSceneRenderTarget?.Dispose();
+			m_rightSceneRenderTarget?.Dispose();
 			m_leftSceneRenderTarget = CreateRenderTarget();
 			m_rightSceneRenderTarget = CreateRenderTarget();
 			

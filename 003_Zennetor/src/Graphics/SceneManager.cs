@@ -261,9 +261,22 @@ namespace Zennetor.Graphics
         /// <param name="baseShape"></param>
         public void EnqueAlphaShape(BaseShape baseShape)
         {
-            // Alpha shapes go into the opaque list; m_alphaShapes and m_numOfAlphaShapes are never
-            // filled, so the alpha block in Draw does not run.
-            EnqueShape(baseShape);
+            // Alpha shapes share the material list with on-screen shapes, and go into the alpha
+            // list that Draw blends after the opaque pass.
+            if (!m_materials.Contains(baseShape.Material))
+            {
+                if (m_numOfMaterials < m_maxMaterials)
+                    m_materials[m_numOfMaterials++] = baseShape.Material;
+                else
+                    return;
+            }
+
+            if (m_numOfAlphaShapes < m_maxShapes)
+            {
+                m_alphaShapes[m_numOfAlphaShapes++] = baseShape;
+                baseShape.Material.Used = true;
+                baseShape.Material.Effect.Used = true;
+            }
         }
 
         /// <summary>
