@@ -1,7 +1,6 @@
 using Microsoft.Xna.Framework.Graphics;
 using Microsoft.Xna.Framework;
 using Zennetor.Graphics;
-using Zennetor.Components;
 
 namespace Zennetor
 {

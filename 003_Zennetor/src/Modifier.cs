@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using Microsoft.Xna.Framework;
-using DynobsApp;
 using System.Xml.Linq;
 
 namespace Zennetor

@@ -1,7 +1,5 @@
 using Microsoft.Xna.Framework;
-using DynobsApp;
 
-using DynobsApp.Properties;
 
 namespace Zennetor
 {

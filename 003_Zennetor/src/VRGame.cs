@@ -5,7 +5,6 @@ using System.Threading;
 using Microsoft.Xna.Framework;
 
 
-using Zennetor.Input;
 using Zennetor.Graphics;
 
 using Microsoft.Xna.Framework.Storage;
@@ -14,7 +13,6 @@ using Microsoft.Xna.Framework.GamerServices;
 using Microsoft.Xna.Framework.Input;
 using Microsoft.Xna.Framework.Graphics;
 using Microsoft.Xna.Framework.Audio;
-using Zennetor.Audio;
 
 
 using System.Xml.XPath;
