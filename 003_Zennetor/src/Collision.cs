@@ -183,13 +183,13 @@ namespace Zennetor
                                     Extensions.Clamp(c.Z, -bExtent.Z, bExtent.Z));
       
       Vector3 diffVec = witness - c;
-      // Despite its name, this holds the plain distance, not a squared one, and it is compared
+      // This holds the plain distance, not a squared one, and it is compared
       // against radius directly.
-      float distanceSq = diffVec.Length(); // distance between sphere center and box
+      float distance = diffVec.Length(); // distance between sphere center and box
 
 
       //if the distance between point in the box and the center of the sphere is smaller then the radius of the sphere, than we hit something!
-      if (distanceSq <= radius)
+      if (distance <= radius)
         result = true;
       else
         result = false;
@@ -198,15 +198,15 @@ namespace Zennetor
       Vector3 sphereWitness; // witness is still in AABB space
 
       //sphercenter inside box
-      if (distanceSq > 0.0f)
+      if (distance > 0.0f)
       {
         boxWitnessPoint = witness + bCenter;
-        sphereWitness = c + radius * (diffVec / distanceSq); // direction is just diffVec / distanceSq -> as distanceSq is named lenght of diffVec
+        sphereWitness = c + radius * (diffVec / distance); // direction is just diffVec / distance -> as distance is named lenght of diffVec
 
         // On a miss, the value is the gap between the sphere surface and the box, not a
         // penetration.
-        if (result) penetrationDepth = radius - distanceSq;
-        else penetrationDepth = distanceSq - radius;
+        if (result) penetrationDepth = radius - distance;
+        else penetrationDepth = distance - radius;
       }
       //sphere (center) in the AABB
       else
@@ -281,9 +281,9 @@ namespace Zennetor
       float b = Vector3.Dot(s, ray);
       // With a = |d|^2, the roots are (-b +/- sqrt(b^2 - a(|s|^2 - r^2)))/a, using the half-b form
       // of the quadratic.
-      float c = ray.LengthSquared();
+      float a = ray.LengthSquared();
 
-      float discriminant = b * b - c * (s.LengthSquared() - radius * radius);
+      float discriminant = b * b - a * (s.LengthSquared() - radius * radius);
 
       // The square root is taken before the sign check, so a negative discriminant yields NaN
       // here, but that value is only used inside the branch that requires a discriminant of 0 or
@@ -292,9 +292,9 @@ namespace Zennetor
 
       if (discriminant >= 0) //we found intersection points
       {
-        // A zero-length segment (s == t) gives c = 0 and divides by zero here.
-        float t0 = (-1 * b - sqrtDisc) / c;
-        float t1 = (-1 * b + sqrtDisc) / c;
+        // A zero-length segment (s == t) gives a = 0 and divides by zero here.
+        float t0 = (-1 * b - sqrtDisc) / a;
+        float t1 = (-1 * b + sqrtDisc) / a;
 
         // The roots lie on the infinite line; this keeps only an overlap with the segment range
         // [0,1]. A segment fully inside the sphere returns its own endpoints.
@@ -338,11 +338,11 @@ namespace Zennetor
 
       Vector3 d = t - s;
 
-      float sSq = Vector3.Dot(s, d);
+      float sDotD = Vector3.Dot(s, d);
       float dSq = d.LengthSquared();
       // The projection parameter is left unnormalised: the point lies at theta/dSq along d, so
       // comparing theta with 0 and dSq clamps it to the segment.
-      float theta = -1.0f * sSq;
+      float theta = -1.0f * sDotD;
 
 
       Vector3 flyPoint;
