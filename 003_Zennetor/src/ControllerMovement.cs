@@ -63,8 +63,8 @@ namespace Zennetor
 			{
 				position.Y += m_yStep;
 			}
-			GamePadState ss = GamePad.GetState(PlayerInfo.Instance.Index);
-			if (ss.ThumbSticks.Left.X != 0)
+			GamePadState padState = GamePad.GetState(PlayerInfo.Instance.Index);
+			if (padState.ThumbSticks.Left.X != 0)
 			{
 				position.X += deltaTime * (GamePad.GetState(PlayerInfo.Instance.Index).ThumbSticks.Left.X / 150);
 			}

@@ -288,19 +288,19 @@ namespace Zennetor
         /// </summary>
         public virtual void UpdateValue(float t)
         {
-            float theTime = (t - m_lastTime);
+            float elapsed = (t - m_lastTime);
             // A step over 100, as on the first call when m_lastTime is 0, counts as 0 so lifetime
             // does not jump.
-            if (theTime > 100)
+            if (elapsed > 100)
             {
-                theTime = 0;
+                elapsed = 0;
             }
             m_lastTime = t;
 
             if (!dead.Value)
             {
 
-                lifetime.Value += (float)theTime;
+                lifetime.Value += (float)elapsed;
                 // Modifiers run before modules, and triggers last, so conditions see this frame's
                 // values.
                 for (int i = 0; i < modifierList.Count; i++)

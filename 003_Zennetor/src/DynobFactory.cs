@@ -200,10 +200,10 @@ namespace Zennetor
 
                     // The lookup falls back to global properties, so an override naming a global
                     // one re-parses the shared global value.
-                    Property prop2 = dynob.GetPropertyByName(prop.Name);
+                    Property existing = dynob.GetPropertyByName(prop.Name);
                     // A null result here, when no property of that name exists locally or
                     // globally, throws.
-                    prop2.Parse(property);
+                    existing.Parse(property);
                 }
             });
 
@@ -389,20 +389,20 @@ namespace Zennetor
             {
                 string actionName = action.Attribute("name").Value;
                 string className = "Zennetor." + action.Attribute("class").Value;
-                IAction obj = null;
+                IAction actionInstance = null;
                 Type type = Type.GetType(className);
                 if (type != null)
                 {
-                    obj = (IAction)Activator.CreateInstance(type);
-                    obj.Name = actionName;
+                    actionInstance = (IAction)Activator.CreateInstance(type);
+                    actionInstance.Name = actionName;
 
                     foreach (XElement param in action.Elements())
                     {
-                        obj.AddParameter(InstanceParameter.GetParameter(param, dynob));
+                        actionInstance.AddParameter(InstanceParameter.GetParameter(param, dynob));
                     }
                 }
 
-                actions.Add(actionName, obj);
+                actions.Add(actionName, actionInstance);
             });
            
             (xml.Element("TriggerList") ?? new XElement("null")).Elements().ForEach(trigger =>

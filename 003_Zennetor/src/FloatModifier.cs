@@ -3,7 +3,7 @@ namespace Zennetor
 	public class FloatModifier : Modifier
 	{
 		private FloatProperty m_speed;
-		private FloatProperty m_v;
+		private FloatProperty m_property;
 		private string m_propertyName;
 		private float m_lastTime;
 
@@ -23,7 +23,7 @@ namespace Zennetor
 			}
 			
 			m_lastTime = time;
-			m_v.Value += (float)(delta * m_speed.Value);
+			m_property.Value += (float)(delta * m_speed.Value);
 		}
 		
 		#region member functions
@@ -44,7 +44,7 @@ namespace Zennetor
 			: base(original)
 		{
 			m_propertyName = original.m_propertyName;
-			m_v = original.m_v;
+			m_property = original.m_property;
 			m_speed = original.m_speed;
 		}
 		
@@ -61,7 +61,7 @@ namespace Zennetor
 			
 			if (m_propertyName != null)
 			{
-				m_v = (FloatProperty)dynob.GetPropertyByName(m_propertyName);
+				m_property = (FloatProperty)dynob.GetPropertyByName(m_propertyName);
 			}
 		}
 		
@@ -70,7 +70,7 @@ namespace Zennetor
 			switch(parameter.name)
 			{
 			case "Rotation":
-				m_v = (FloatProperty)parameter.value;
+				m_property = (FloatProperty)parameter.value;
 				break;
 			case "Active":
 				Active = (bool)parameter.value;

@@ -129,14 +129,14 @@ namespace Zennetor
         {
             float floatValue = 0;
             // Invariant culture, so "1.5" is accepted and "1,5" is rejected on every locale.
-            bool retVal = Single.TryParse(stringValue, NumberStyles.Float, CultureInfo.InvariantCulture.NumberFormat, out floatValue);
-            if (retVal)
+            bool parsed = Single.TryParse(stringValue, NumberStyles.Float, CultureInfo.InvariantCulture.NumberFormat, out floatValue);
+            if (parsed)
             {
                 m_Value = floatValue;
             }
 
             // Inverted on purpose: true means failure, and the value is left unchanged.
-            return !retVal;
+            return !parsed;
         }
 
         /// <summary>

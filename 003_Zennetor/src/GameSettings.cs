@@ -172,9 +172,9 @@ namespace Zennetor
                             break;
 
                         case "resolution":
-                            String[] posvalue = attr.Value.Split(',');
-                            windowWidth = Int32.Parse(posvalue[0]);
-                            windowHeight = Int32.Parse(posvalue[1]);
+                            String[] sizeValues = attr.Value.Split(',');
+                            windowWidth = Int32.Parse(sizeValues[0]);
+                            windowHeight = Int32.Parse(sizeValues[1]);
                             break;
 
                         default:

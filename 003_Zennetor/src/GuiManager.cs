@@ -194,18 +194,18 @@ namespace Zennetor
       lock (m_lock)
       for (int i = 0; i < m_widgets.Count; i++)
       {
-        KeyValuePair<int,DialogDesc> d2 = m_widgets.ElementAt(i);
-        if (d2.Value.Shape != null)
+        KeyValuePair<int,DialogDesc> widget = m_widgets.ElementAt(i);
+        if (widget.Value.Shape != null)
           continue;
-        if (d2.Value.type == DialogDesc.Type.Text)
+        if (widget.Value.type == DialogDesc.Type.Text)
         {
           Texture2D bgTex = null;
-          if (d2.Value.bgTextureName != null)
+          if (widget.Value.bgTextureName != null)
           {
-            bgTex = DynobFactory.Instance.ContentManager.Load<Texture2D>(d2.Value.bgTextureName);
+            bgTex = DynobFactory.Instance.ContentManager.Load<Texture2D>(widget.Value.bgTextureName);
           }
 
-          Texture2D tex = TextToTexture.Instance.CreateDefaultGui(d2.Value.Text, new Color(d2.Value.Color),  new Color(0,0,0), bgTex);
+          Texture2D tex = TextToTexture.Instance.CreateDefaultGui(widget.Value.Text, new Color(widget.Value.Color),  new Color(0,0,0), bgTex);
 
           FlatTextureMaterial mat = new FlatTextureMaterial();
           mat.Color = new Vector4(0, 0, 1, 1);
@@ -215,25 +215,25 @@ namespace Zennetor
           XnaModelShape shape = new XnaModelShape();
           shape.Material = mat;
           shape.Initialize(DynobFactory.Instance.ContentManager, graphics, "menu_plane");
-          d2.Value.Shape = shape;
+          widget.Value.Shape = shape;
 
           // Text with two lines and a 10-pixel border on a 100-pixel texture gives a line height
           // of (100 - 20) / 2 + 20 = 60, so about 1.67 visible lines set the scale.
           float numLines = 1.0f;
-          numLines = d2.Value.Text.Split('\n').Count();
+          numLines = widget.Value.Text.Split('\n').Count();
 
           float lineHeight = (tex.Height - TextToTexture.Instance.Border.Y * 2) / numLines + TextToTexture.Instance.Border.Y * 2;
           float visibleLines = tex.Height / lineHeight;
 
           // Width over height widens the plane on X so the texture keeps its aspect ratio.
-          d2.Value.Stretch = (float)tex.Width / (float)tex.Height;
+          widget.Value.Stretch = (float)tex.Width / (float)tex.Height;
 
-          d2.Value.Shape.Transform = Matrix.CreateScale(0.005f * d2.Value.Scale * visibleLines) * Matrix.CreateScale(d2.Value.Stretch, 1, 1) * Matrix.CreateTranslation(d2.Value.Position);
+          widget.Value.Shape.Transform = Matrix.CreateScale(0.005f * widget.Value.Scale * visibleLines) * Matrix.CreateScale(widget.Value.Stretch, 1, 1) * Matrix.CreateTranslation(widget.Value.Position);
         }
         else // Picture
         {
-          Texture2D tex = DynobFactory.Instance.ContentManager.Load<Texture2D>(d2.Value.PictureName);
-          d2.Value.Stretch = (float)tex.Width / (float)tex.Height;
+          Texture2D tex = DynobFactory.Instance.ContentManager.Load<Texture2D>(widget.Value.PictureName);
+          widget.Value.Stretch = (float)tex.Width / (float)tex.Height;
 
           FlatTextureMaterial mat = new FlatTextureMaterial();
           mat.Color = new Vector4(0, 0, 1, 1);
@@ -243,9 +243,9 @@ namespace Zennetor
           XnaModelShape shape = new XnaModelShape();
           shape.Material = mat;
           shape.Initialize(DynobFactory.Instance.ContentManager, graphics, "menu_plane");
-          d2.Value.Shape = shape;
+          widget.Value.Shape = shape;
           Vector3 posOffset = new Vector3(0, 0, 0);
-          d2.Value.Shape.Transform = Matrix.CreateScale(0.04f) * Matrix.CreateScale(d2.Value.Stretch, 1, 1) * Matrix.CreateTranslation(posOffset * -1);
+          widget.Value.Shape.Transform = Matrix.CreateScale(0.04f) * Matrix.CreateScale(widget.Value.Stretch, 1, 1) * Matrix.CreateTranslation(posOffset * -1);
 
         }
       }

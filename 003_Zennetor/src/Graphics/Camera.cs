@@ -371,10 +371,10 @@ namespace Zennetor.Graphics
 
             // Scales the physical screen width to the near plane: 0.52 × 0.001 / 5 = 0.000104. An
             // eye at z = 0 divides by zero.
-            float left = displaySize.X * m_nearPlaneDistance / eyePosition.Z;
+            float width = displaySize.X * m_nearPlaneDistance / eyePosition.Z;
 
             // symmetrical 
-            float cx1 = left * 0.5f;
+            float cx1 = width * 0.5f;
             float xmin = -cx1;
             float xmax = cx1;
 
