@@ -48,9 +48,9 @@ namespace Zennetor
 			
 			// Each axis sums two sines, so its angle lies within plus or minus 2 times the
 			// multiplier. At strength 1 and the start, that is up to 0.1 rad.
-			float xPitch = (float)(Math.Sin((double)(t*w)) + Math.Sin((double)(t*w*0.3 + 1)));
-			float yYaw = (float)(Math.Sin((double)(t*w+2)) + Math.Sin((double)(t*w*0.3 + 0.5)));
-			float zRoll = (float)(Math.Sin((double)(t*w+1)) + Math.Sin((double)(t*w*0.3 + 1.5)));
+			float xPitch = (float)(Math.Sin(t*w) + Math.Sin(t*w*0.3 + 1));
+			float yYaw = (float)(Math.Sin(t*w+2) + Math.Sin(t*w*0.3 + 0.5));
+			float zRoll = (float)(Math.Sin(t*w+1) + Math.Sin(t*w*0.3 + 1.5));
 			
 			m_shakeQuaternion =
 				Quaternion.CreateFromAxisAngle(Vector3.UnitX, xPitch*multiplier) *

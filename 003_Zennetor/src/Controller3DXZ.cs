@@ -113,22 +113,22 @@ namespace Zennetor
 
             if (Keyboard.GetState().IsKeyDown(Keys.Left))
             {
-                m_zRotAngle += (float)(m_keyStep * timeInterval);
+                m_zRotAngle += m_keyStep * timeInterval;
             }
             if (Keyboard.GetState().IsKeyDown(Keys.Right))
             {
-                m_zRotAngle -= (float)(m_keyStep * timeInterval);
+                m_zRotAngle -= m_keyStep * timeInterval;
             }
 
             if (VRGame.StereoGamePlay)
             {
                 if (Keyboard.GetState().IsKeyDown(Keys.Up))
                 {
-                    m_xRotAngle -= (float)(m_keyStep * timeInterval);
+                    m_xRotAngle -= m_keyStep * timeInterval;
                 }
                 if (Keyboard.GetState().IsKeyDown(Keys.Down))
                 {
-                    m_xRotAngle += (float)(m_keyStep * timeInterval);
+                    m_xRotAngle += m_keyStep * timeInterval;
                 }
             }
 

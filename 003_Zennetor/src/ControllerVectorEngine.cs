@@ -120,12 +120,12 @@ namespace Zennetor
 				}
 				else if (m_speed.Value >= 0)
 				{
-					m_speed.Value -= (float)(deltaTime * decelerationStep);
+					m_speed.Value -= deltaTime * decelerationStep;
 					m_speed.Value = Math.Max(0, m_speed.Value);
 				}
 				else
 				{
-					m_speed.Value += (float)(deltaTime * decelerationStep);
+					m_speed.Value += deltaTime * decelerationStep;
 					m_speed.Value = Math.Min(0, m_speed.Value);
 				}
 			}			

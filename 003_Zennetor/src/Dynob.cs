@@ -300,7 +300,7 @@ namespace Zennetor
             if (!dead.Value)
             {
 
-                lifetime.Value += (float)elapsed;
+                lifetime.Value += elapsed;
                 // Modifiers run before modules, and triggers last, so conditions see this frame's
                 // values.
                 for (int i = 0; i < modifierList.Count; i++)

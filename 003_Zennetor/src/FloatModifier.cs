@@ -23,7 +23,7 @@ namespace Zennetor
 			}
 			
 			m_lastTime = time;
-			m_property.Value += (float)(delta * m_speed.Value);
+			m_property.Value += delta * m_speed.Value;
 		}
 		
 		#region member functions

@@ -132,8 +132,8 @@ namespace Zennetor.Graphics
 
 			ResetRenderTarget();
 
-			m_leftSceneTexturePar.SetValue((Texture)m_leftSceneRenderTarget);
-            m_rightSceneTexturePar.SetValue((Texture)m_rightSceneRenderTarget);            
+			m_leftSceneTexturePar.SetValue(m_leftSceneRenderTarget);
+            m_rightSceneTexturePar.SetValue(m_rightSceneRenderTarget);            
             m_stereoShader.CurrentTechnique = m_stereoShader.Techniques["Render"];
             for (int pass = 0; pass < m_stereoShader.CurrentTechnique.Passes.Count; ++pass)
             {
