@@ -71,8 +71,7 @@ namespace Zennetor
 
         public override Property Clone()
         {
-            BoolProperty newBoolProperty = new BoolProperty(this);
-            return newBoolProperty;
+            return new BoolProperty(this);
         }
 
         public override void Reset()

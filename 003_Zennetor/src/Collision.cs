@@ -766,14 +766,12 @@ namespace Zennetor
             //convert point because only points are transformed with the SceneModel.Model.Root.Transformation
             //(the scene node has all transformations) 
             //but all incides from one model only points to THAT models point-buffer
-            bool result = TriangleTriangleIntersection(m1.vertexBufferTransformed[m1.IndexBuffer[i]],
+            if (TriangleTriangleIntersection(m1.vertexBufferTransformed[m1.IndexBuffer[i]],
             m1.vertexBufferTransformed[m1.IndexBuffer[i + 1]],
             m1.vertexBufferTransformed[m1.IndexBuffer[i + 2]],
             m2.vertexBufferTransformed[m2.IndexBuffer[ii]],
             m2.vertexBufferTransformed[m2.IndexBuffer[ii + 1]],
-            m2.vertexBufferTransformed[m2.IndexBuffer[ii + 2]], temp);
-
-            if (result)
+            m2.vertexBufferTransformed[m2.IndexBuffer[ii + 2]], temp))
               return true;
           }
         }

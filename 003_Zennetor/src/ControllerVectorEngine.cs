@@ -58,8 +58,7 @@ namespace Zennetor
 
 
 
-            GamePadState gamePads = GamePad.GetState(PlayerInfo.Instance.Index);
-			if (gamePads.IsButtonDown(Buttons.LeftStick) && !m_waitRightLSUp)
+			if (gamePadStateOld.IsButtonDown(Buttons.LeftStick) && !m_waitRightLSUp)
 			{
 				m_waitRightLSUp = true;
 				m_invertAxis *= -1;

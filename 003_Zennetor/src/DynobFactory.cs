@@ -129,8 +129,7 @@ namespace Zennetor
             string bpName = instance.Attribute("dynob").Value;
             if (!m_instances.ContainsKey(bpName))
             {
-                List<XElement> list = new List<XElement>();
-                m_instances.Add(bpName, list);
+                m_instances.Add(bpName, new List<XElement>());
             }
 
             m_instances[bpName].Add(instance);

@@ -66,8 +66,7 @@ namespace Zennetor
 
             // This is added after the XML properties, so an XML property named globalTransform is
             // found first. Each load adds another entry.
-            Matrix globalTransform = Matrix.Identity;
-            MatrixProperty globalProperty = new MatrixProperty(globalTransform);
+            MatrixProperty globalProperty = new MatrixProperty(Matrix.Identity);
             globalProperty.Name = "globalTransform";
             GlobalProperties.Instance.AddProperty(globalProperty);
 

@@ -133,8 +133,7 @@ namespace Zennetor
     /// </summary>
     public int ShowDialog(Texture2D texture)
     {
-      int returnIndex = ++m_index;
-      return returnIndex;
+      return ++m_index;
     }
 
     public int ShowPicture(string pictureName)

@@ -90,50 +90,42 @@ namespace Zennetor.Dim4
 
         public Vector4d getXCol()
         {
-            Vector4d x = new Vector4d(xx, yx, zx, hx);
-            return x;
+            return new Vector4d(xx, yx, zx, hx);
         }
 
         public Vector4d getYCol()
         {
-            Vector4d y = new Vector4d(xy, yy, zy, hy);
-            return y;
+            return new Vector4d(xy, yy, zy, hy);
         }
 
         public Vector4d getZCol()
         {
-            Vector4d z = new Vector4d(xz, yz, zz, hz);
-            return z;
+            return new Vector4d(xz, yz, zz, hz);
         }
 
         public Vector4d getHCol()
         {
-            Vector4d h = new Vector4d(xh, yh, zh, hh);
-            return h;
+            return new Vector4d(xh, yh, zh, hh);
         }
 
         public Vector4d getXRow()
         {
-            Vector4d x = new Vector4d(xx, xy, xz, xh);
-            return x;
+            return new Vector4d(xx, xy, xz, xh);
         }
 
         public Vector4d getYRow()
         {
-            Vector4d y = new Vector4d(yx, yy, yz, yh);
-            return y;
+            return new Vector4d(yx, yy, yz, yh);
         }
 
         public Vector4d getZRow()
         {
-            Vector4d z = new Vector4d(zx, zy, zz, zh);
-            return z;
+            return new Vector4d(zx, zy, zz, zh);
         }
 
         public Vector4d getHRow()
         {
-            Vector4d h = new Vector4d(hx, hy, hz, hh);
-            return h;
+            return new Vector4d(hx, hy, hz, hh);
         }
 
         /// <summary>

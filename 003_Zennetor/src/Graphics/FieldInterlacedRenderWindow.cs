@@ -151,7 +151,7 @@ namespace Zennetor.Graphics
         /// </summary>
         private RenderTarget2D CreateRenderTarget()
 		{
-			RenderTarget2D target = new RenderTarget2D(m_game.GraphicsDevice,
+			return new RenderTarget2D(m_game.GraphicsDevice,
 				m_width,
 				m_height,
 				false,
@@ -159,8 +159,6 @@ namespace Zennetor.Graphics
 				m_game.GraphicsDevice.PresentationParameters.DepthStencilFormat,
 				m_game.GraphicsDevice.PresentationParameters.MultiSampleCount,
                 RenderTargetUsage.PlatformContents);
-
-			return target;
 		}
 	}
 }

@@ -203,9 +203,7 @@ namespace Zennetor.Graphics
 			// The target matches the back buffer format, depth format and multisample count, so
 			// the scene renders as it would to the screen. PreserveContents keeps each eye image
 			// intact while the other target is bound.
-			RenderTarget2D renderTarget = new RenderTarget2D(m_game.GraphicsDevice, m_width, m_height, false, m_game.GraphicsDevice.PresentationParameters.BackBufferFormat, m_game.GraphicsDevice.PresentationParameters.DepthStencilFormat, m_game.GraphicsDevice.PresentationParameters.MultiSampleCount, RenderTargetUsage.PreserveContents);
-			
-			return renderTarget;		
+			return new RenderTarget2D(m_game.GraphicsDevice, m_width, m_height, false, m_game.GraphicsDevice.PresentationParameters.BackBufferFormat, m_game.GraphicsDevice.PresentationParameters.DepthStencilFormat, m_game.GraphicsDevice.PresentationParameters.MultiSampleCount, RenderTargetUsage.PreserveContents);
 		}
 	}
 }

@@ -480,8 +480,7 @@ namespace Zennetor.Graphics
                                     continue;
                                 // Materials with no offscreen shape are skipped so their shader
                                 // variables are not uploaded needlessly.
-                                int num = m_offscreenShapes.Count(shape => shape != null && shape.Material == material);
-                                if (num == 0)
+                                if (m_offscreenShapes.Count(shape => shape != null && shape.Material == material) == 0)
                                     continue;
                                 material.UpdateShaderVariables();
                                 pass.Apply();
