@@ -47,10 +47,10 @@ namespace Zennetor
 		
 		public override void Update(float time)
 		{
-			GamePadState gamePadStateOld = GamePad.GetState(PlayerInfo.Instance.Index);
+			GamePadState padState = GamePad.GetState(PlayerInfo.Instance.Index);
 			// Left-stick click works as a debounced toggle: it inverts pitch once per press, and
 			// is armed again only after release.
-			if (gamePadStateOld.IsButtonUp(Buttons.LeftStick))
+			if (padState.IsButtonUp(Buttons.LeftStick))
 			{
 				m_waitRightLSUp = false;
 			}
@@ -58,7 +58,7 @@ namespace Zennetor
 
 
 
-			if (gamePadStateOld.IsButtonDown(Buttons.LeftStick) && !m_waitRightLSUp)
+			if (padState.IsButtonDown(Buttons.LeftStick) && !m_waitRightLSUp)
 			{
 				m_waitRightLSUp = true;
 				m_invertAxis *= -1;

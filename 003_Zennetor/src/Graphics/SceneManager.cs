@@ -321,9 +321,9 @@ namespace Zennetor.Graphics
                 // ParticleEffect change device state in UpdateShaderVariables.
                 graphics.GraphicsDevice.BlendState = BlendState.Opaque;
                 graphics.GraphicsDevice.DepthStencilState = DepthStencilState.Default;
-                foreach(var effects in m_effects)
+                foreach(var entry in m_effects)
                 {
-                    BaseEffect effect = effects.Value;
+                    BaseEffect effect = entry.Value;
                     if (effect.Used == false)
                         continue;
                     effect.UpdateShaderVariables(camera, gameTime);
@@ -366,9 +366,9 @@ namespace Zennetor.Graphics
                 {
                     graphics.GraphicsDevice.BlendState = BlendState.AlphaBlend;
 
-                    foreach (var effects in m_effects)
+                    foreach (var entry in m_effects)
                     {
-                        BaseEffect effect = effects.Value;
+                        BaseEffect effect = entry.Value;
                         if (effect.Used == false)
                             continue;
                         effect.UpdateShaderVariables(camera, gameTime);
@@ -460,9 +460,9 @@ namespace Zennetor.Graphics
                 graphics.GraphicsDevice.BlendState = BlendState.Opaque;
                 graphics.GraphicsDevice.DepthStencilState = DepthStencilState.Default;
 
-                foreach (var effects in m_effects)
+                foreach (var entry in m_effects)
                 {
-                    BaseEffect effect = effects.Value;
+                    BaseEffect effect = entry.Value;
                     if (effect.Used == false)
                         continue;
                     effect.UpdateShaderVariables(camera, gameTime);
