@@ -85,7 +85,7 @@ namespace Zennetor
 			float delta = time - m_lastTime;
 			m_lastTime = time;
 
-			m_time += (float)delta;
+			m_time += delta;
 			
 			// m_time is kept within [0, 10). For example, 23 gives complete 2 and leaves 3.
 			int complete = (int)Math.Floor((m_time / timePeriod));	

@@ -198,7 +198,7 @@ namespace Zennetor
 		public void Update()
 		{
 			// rnd lies in [0, 1) in steps of 1/1024.
-			float rnd = m_randomGenerator.Next(1024) / (float)1024.0f;
+			float rnd = m_randomGenerator.Next(1024) / 1024.0f;
 
 			switch (m_SpeedState)
 			{

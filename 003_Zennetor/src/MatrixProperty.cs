@@ -41,7 +41,7 @@ namespace Zennetor
 
         public override object GetValue()
         {
-            return (object)m_Value[0];
+            return m_Value[0];
         }
 
         public override void SetValue(object v)
@@ -78,7 +78,7 @@ namespace Zennetor
         }
 
         public MatrixProperty(MatrixProperty p)
-            : base((Property)p)
+            : base(p)
         {
           m_Value[0] = p.Value;
           m_Value[1] = p.Value;

@@ -63,7 +63,7 @@ namespace Zennetor
             if (m_numOfParticles != 0)
                 particleSettings.MaxParticles = m_numOfParticles;
             m_particleSystemShape = new ParticleSystemShape();
-            ((ParticleSystemShape)m_particleSystemShape).Initialize(particleSettings);
+            m_particleSystemShape.Initialize(particleSettings);
 
             Model m_model = DynobFactory.Instance.ContentManager.Load<Model>(m_modelName);
 

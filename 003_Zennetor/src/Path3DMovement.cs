@@ -102,13 +102,13 @@ namespace Zennetor
       if (m_previousPosition != null) { m_previousPosition.Value = m_position.Value; }
 
       time *= 0.001f; // convert time from milliseconds to seconds
-      m_position.Value = new Vector3(m_xPath.Evaluate((float)time), m_yPath.Evaluate((float)time), m_zPath.Evaluate((float)time));
+      m_position.Value = new Vector3(m_xPath.Evaluate(time), m_yPath.Evaluate(time), m_zPath.Evaluate(time));
 
       // Rotation is only driven once at least one RotationKey has been added; until then the
       // rotation property is left untouched.
       if (m_lastSegment != null)
       {
-        m_rotation.Value = m_rotCurve.Evaluate((float)time);
+        m_rotation.Value = m_rotCurve.Evaluate(time);
       }
     }
 

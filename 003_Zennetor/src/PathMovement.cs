@@ -18,7 +18,7 @@ namespace Zennetor
     /// </summary>
     public override void Update( float time )
     {
-      m_position.Value = m_Path.GetPointOnCurve( (float)time );
+      m_position.Value = m_Path.GetPointOnCurve( time );
     }
     
     public PathMovement() : base()
@@ -45,7 +45,7 @@ namespace Zennetor
     }
     
     public PathMovement( PathMovement original )
-      : base( (Modifier) original )
+      : base( original )
     {
       m_Path = original.Path;
     }

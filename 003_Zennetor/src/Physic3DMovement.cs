@@ -17,7 +17,7 @@ namespace Zennetor
             // length, not by a unit vector.
             float timeInterval = (time - m_lastTime);
             m_lastTime = time;
-            m_position.Value += (float)timeInterval * m_speed.Value * m_direction.Value;
+            m_position.Value += timeInterval * m_speed.Value * m_direction.Value;
         }
 
         public override void Initialize()

@@ -217,7 +217,7 @@ namespace Zennetor
 						// Part-local indices are shifted by the vertices already copied, so they
 						// point into the merged buffer. The result must stay below 32768, or the
 						// cast to short wraps it negative.
-						m_indexBuffer[indexBase+i] = (short)((int)indices[i] + vertBase);
+						m_indexBuffer[indexBase+i] = (short)(indices[i] + vertBase);
 					}
 					
 					vertBase += vertCopied;

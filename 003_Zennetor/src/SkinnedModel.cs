@@ -285,11 +285,11 @@ namespace Zennetor
             float b = value - (float)Math.Floor(value);
             result[1] = (byte)(b * 255);
 
-            float c1 = (float)(value / 255.0f);
+            float c1 = value / 255.0f;
             float c2 = c1 - (float)Math.Floor(c1);
             result[2] = (byte)(c2 * 255);
 
-            float d1 = (float)(c1 / 255.0f);
+            float d1 = c1 / 255.0f;
             float d2 = d1 - (float)Math.Floor(d1);
             result[3] = (byte)(d2 * 255);
 

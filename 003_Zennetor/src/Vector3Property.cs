@@ -42,7 +42,7 @@ namespace Zennetor
 
         public override object GetValue()
         {
-            return (object)m_Value[0];
+            return m_Value[0];
         }
 
         public override void SetValue(object v)
@@ -69,7 +69,7 @@ namespace Zennetor
         }
 
         public Vector3Property(Vector3Property p)
-            : base((Property)p) 
+            : base(p) 
         {         
           m_Value[0] = p.Value;
           m_Value[1] = p.Value;
