@@ -128,7 +128,7 @@ namespace Zennetor
         {
             // The returned flag is true when parsing failed or the quaternion had the wrong number
             // of components, and false otherwise.
-            bool handledSuccessful = false;
+            bool failed = false;
 
             // Reference types such as Property and Module cannot be set from a string; they leave
             // the value unchanged.
@@ -158,7 +158,7 @@ namespace Zennetor
                         }
                         else
                         {
-                            handledSuccessful = true;
+                            failed = true;
                         }
                         break;
                     case "float":
@@ -182,10 +182,10 @@ namespace Zennetor
             catch
             {
                 // On any parse exception the previous value is kept.
-                handledSuccessful = true;
+                failed = true;
             }
 
-            return handledSuccessful;
+            return failed;
         }
     }
 }

@@ -127,14 +127,14 @@ namespace Zennetor
 
         public override bool SetValueByString(string stringValue)
         {
-            bool parsed = false;
+            bool failed = false;
 
-            Vector4 v = stringValue.TryParseVector4(out parsed);
-            if (parsed == false)
+            Vector4 v = stringValue.TryParseVector4(out failed);
+            if (failed == false)
             {
                 m_Value[0] = new Quaternion(v.X, v.Y, v.Z, v.W);
             }
-            return parsed;
+            return failed;
         }
 
         /// <summary>

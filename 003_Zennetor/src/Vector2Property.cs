@@ -78,14 +78,14 @@ namespace Zennetor
 
         public override bool SetValueByString(string stringValue)
         {
-            bool parsed = false;
+            bool failed = false;
 
-            Vector2 v = stringValue.TryParseVector2(out parsed);
-            if (parsed == false)
+            Vector2 v = stringValue.TryParseVector2(out failed);
+            if (failed == false)
             {
                 m_Value = v;
             }
-            return parsed;
+            return failed;
         }
 
         /// <summary>

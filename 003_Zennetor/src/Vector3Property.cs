@@ -110,14 +110,14 @@ namespace Zennetor
 
         public override bool SetValueByString(string stringValue)
         {
-            bool parsedValue = false;
-            Vector3 newVector = stringValue.TryParseVector3(out parsedValue);
+            bool failed = false;
+            Vector3 newVector = stringValue.TryParseVector3(out failed);
             // Writes only when parsing reports false, but always returns the parse flag.
-            if (!parsedValue)
+            if (!failed)
             {
                 m_Value[0] = newVector;
             }
-            return parsedValue;
+            return failed;
         }
 
         /// <summary>
