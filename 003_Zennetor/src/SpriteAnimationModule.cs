@@ -148,14 +148,14 @@ namespace Zennetor
                 m_spritePosition.X = position.Value.X * viewportSize.X;
                 m_spritePosition.Y = position.Value.Y * viewportSize.Y;
 
-                Rectangle sourceRectangle = new Rectangle();
-                sourceRectangle.X = (int)m_spritePosition.X;
-                sourceRectangle.Y = (int)m_spritePosition.Y;
-                sourceRectangle.Height = (int)target.Y;
-                sourceRectangle.Width = (int)target.X;
+                Rectangle destinationRectangle = new Rectangle();
+                destinationRectangle.X = (int)m_spritePosition.X;
+                destinationRectangle.Y = (int)m_spritePosition.Y;
+                destinationRectangle.Height = (int)target.Y;
+                destinationRectangle.Width = (int)target.X;
 
                 // The rotation passed here is the alpha field. spriteRotation is not used.
-                m_sprite.Draw(m_textures[currentTexture], sourceRectangle, null, Color.White,
+                m_sprite.Draw(m_textures[currentTexture], destinationRectangle, null, Color.White,
                     alpha, texturesize / 2, SpriteEffects.None, 0.1f);
 
                 m_sprite.End();

@@ -105,11 +105,11 @@ namespace Zennetor
 
                 // This rectangle is the destination on screen. Its size is the target size in
                 // pixels.
-                Rectangle sourceRectangle = new Rectangle();
-                sourceRectangle.X = (int)m_spritePosition.X;
-                sourceRectangle.Y = (int)m_spritePosition.Y;
-                sourceRectangle.Height = (int)target.Y;
-                sourceRectangle.Width = (int)target.X;
+                Rectangle destinationRectangle = new Rectangle();
+                destinationRectangle.X = (int)m_spritePosition.X;
+                destinationRectangle.Y = (int)m_spritePosition.Y;
+                destinationRectangle.Height = (int)target.Y;
+                destinationRectangle.Width = (int)target.X;
 
 
                 float sr = 0;
@@ -118,7 +118,7 @@ namespace Zennetor
 
 
                 // The origin is half the texture size, so the sprite is rotated about its centre.
-                m_sprite.Draw(m_texture, sourceRectangle, null, Color.White,
+                m_sprite.Draw(m_texture, destinationRectangle, null, Color.White,
                     sr, texturesize/2, SpriteEffects.None, 0.1f);
 
                 m_sprite.End();

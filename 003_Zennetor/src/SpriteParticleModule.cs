@@ -175,13 +175,13 @@ namespace Zennetor
             if (m_firstUpdate)
             {
                 Viewport viewport = DynobFactory.Instance.GraphicsManager.GraphicsDevice.Viewport;
-                Vector2 MinSpawnpoint = default(Vector2);
-                MinSpawnpoint.X = viewport.Width;
-                MinSpawnpoint.Y = DynobFactory.Instance.GraphicsManager.GraphicsDevice.Viewport.Height;
-                Vector2 wh = MinSpawnpoint;
-                wh.X *= position.Value.X;
-                wh.Y *= position.Value.Y;
-                AddParticles(wh);
+                Vector2 viewportSize = default(Vector2);
+                viewportSize.X = viewport.Width;
+                viewportSize.Y = DynobFactory.Instance.GraphicsManager.GraphicsDevice.Viewport.Height;
+                Vector2 spawnPoint = viewportSize;
+                spawnPoint.X *= position.Value.X;
+                spawnPoint.Y *= position.Value.Y;
+                AddParticles(spawnPoint);
                 m_firstUpdate = false;
             }//if
 
