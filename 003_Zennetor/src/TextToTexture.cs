@@ -137,18 +137,18 @@ namespace Zennetor
         textureHeight = (int)( textureHeight*proportion );
       }
 
-      // Despite its name, this is the new target that is returned. A new one is created on each
+      // This is the new target that is returned. A new one is created on each
       // call, and the caller owns it.
-      RenderTarget2D previousRenderTarget = new RenderTarget2D( device, textureWidth, textureHeight, true, device.DisplayMode.Format, device.PresentationParameters.DepthStencilFormat );
-      RenderTarget2D lastRenderTarget = null;
+      RenderTarget2D renderTarget = new RenderTarget2D( device, textureWidth, textureHeight, true, device.DisplayMode.Format, device.PresentationParameters.DepthStencilFormat );
+      RenderTarget2D previousRenderTarget = null;
       // Remembers the bound target so it can be restored; null restores the back buffer. The cast
       // assumes a 2D target.
       if ( device.GetRenderTargets().Length > 0)
       {
-        lastRenderTarget =
+        previousRenderTarget =
           (RenderTarget2D) device.GetRenderTargets()[0].RenderTarget;
       }
-      device.SetRenderTarget( previousRenderTarget );
+      device.SetRenderTarget( renderTarget );
 
       BlendState previousBlendState = device.BlendState;
       device.BlendState = BlendState.AlphaBlend;
@@ -167,14 +167,14 @@ namespace Zennetor
       m_spriteBatch.End();
       
       // The target must be unbound before it can be sampled as a texture.
-      device.SetRenderTarget( lastRenderTarget );
+      device.SetRenderTarget( previousRenderTarget );
 
       if ( previousBlendState != null )
       {
         device.BlendState = previousBlendState;
       }
 
-      return previousRenderTarget;
+      return renderTarget;
     }
   }
 }
