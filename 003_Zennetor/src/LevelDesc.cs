@@ -33,8 +33,8 @@ namespace Zennetor
         {
             (element.Element("PropertyList") ?? new XElement("null")).Elements().ForEach(property =>
             {
-                String tyeName = "Zennetor." + property.Attribute("class").Value;
-                Type type = Type.GetType(tyeName);
+                String typeName = "Zennetor." + property.Attribute("class").Value;
+                Type type = Type.GetType(typeName);
                 if (type != null)
                 {
                     // The type must have a public parameterless constructor and derive from

@@ -10,7 +10,7 @@ namespace Zennetor
     public class RandomMovement : Modifier
     {
         private Vector2Property position;
-        private IntProperty index;
+        private IntProperty currentLevel;
 
         private Microsoft.Xna.Framework.Vector2 m_playFieldMin;
         private Microsoft.Xna.Framework.Vector2 m_playFieldMax;
@@ -36,16 +36,16 @@ namespace Zennetor
             // Each ParameterArray becomes one level description; its entries fill fields by name.
             if (parameter.type == typeof(ParameterArray)) // Add the LinearGrammer Model parameters to the parameter list
             {
-                LinearGrammerModifierDesc newLgMod_par = new LinearGrammerModifierDesc();
+                LinearGrammerModifierDesc lgModDesc = new LinearGrammerModifierDesc();
 
-                ParameterArray inputLgMod_par = (ParameterArray)parameter.value;
+                ParameterArray parameters = (ParameterArray)parameter.value;
 
-                foreach (InstanceParameter newParam in inputLgMod_par.List)
+                foreach (InstanceParameter param in parameters.List)
                 {
-                    AddLgModParameter(newParam, newLgMod_par);
+                    AddLgModParameter(param, lgModDesc);
                 }
 
-                parameterList.Add(newLgMod_par);
+                parameterList.Add(lgModDesc);
             }
             else
             {
@@ -116,7 +116,7 @@ namespace Zennetor
         public void SetRandomParameter()
         {
             // set the Parameter depending on the current level
-            int level = index.Value;
+            int level = currentLevel.Value;
             // Levels past the last entry reuse the last description. A negative level, or an empty
             // list, throws in the indexer.
             if (level > parameterList.Count - 1) level = parameterList.Count - 1;
@@ -166,7 +166,7 @@ namespace Zennetor
             // global properties, before Initialize runs.
             position = (Vector2Property)dynob.GetPropertyByName("position");
 
-            index = (IntProperty)dynob.GetPropertyByName("currentLevel");
+            currentLevel = (IntProperty)dynob.GetPropertyByName("currentLevel");
 
             // The bounds are read once, so later changes to the playfield properties do not reach
             // this modifier.
