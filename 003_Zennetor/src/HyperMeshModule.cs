@@ -303,9 +303,9 @@ namespace Zennetor
 
         public void ProjectTo3d()
         {
-            List<Vector4d> myvertex = m_vertices4dTrans;
-            m_transform4d.transform(ref myvertex, m_vertices4dOrig);
-            m_vertices4dTrans = myvertex;
+            List<Vector4d> vertices = m_vertices4dTrans;
+            m_transform4d.transform(ref vertices, m_vertices4dOrig);
+            m_vertices4dTrans = vertices;
             Vector4d temp;
             float len;
 

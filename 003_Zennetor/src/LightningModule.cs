@@ -97,12 +97,12 @@ namespace Zennetor
 				float lat = Extensions.Between(m_random, 0, (float)Math.PI);
 				float lon = Extensions.Between(m_random, 0, (float)Math.PI)+(float)Math.PI/2;
 				
-				float height = m_scale.Value.X;
+				float radius = m_scale.Value.X;
 				
-				Quaternion waitForIt = Quaternion.CreateFromAxisAngle(Vector3.UnitY, lat) * Quaternion.CreateFromAxisAngle(Vector3.UnitZ, lon);
+				Quaternion orientation = Quaternion.CreateFromAxisAngle(Vector3.UnitY, lat) * Quaternion.CreateFromAxisAngle(Vector3.UnitZ, lon);
 				// The point lies on a sphere whose radius is the module's X scale, oriented by the
 				// random latitude and longitude.
-				Vector3 pos = Vector3.Transform(Vector3.UnitX*height, waitForIt);
+				Vector3 pos = Vector3.Transform(Vector3.UnitX*radius, orientation);
 			
 				Lightning lightning = GetLightning();
 				
@@ -113,7 +113,7 @@ namespace Zennetor
 					
 					//*** Setting lightning specific properties ***
 					((QuaternionProperty)lightning.LightningDynob.GetPropertyByName(m_rotationString)).Value = 
-						Quaternion.CreateFromAxisAngle(Vector3.UnitX, Extensions.Between(m_random, 0, MathHelper.TwoPi)) * waitForIt;
+						Quaternion.CreateFromAxisAngle(Vector3.UnitX, Extensions.Between(m_random, 0, MathHelper.TwoPi)) * orientation;
 					
 					Vector3Property scale = (Vector3Property)lightning.LightningDynob.GetPropertyByName(m_scaleString);										
 					// Multiplying the pooled scale compounds over reuse unless Reset restores it.

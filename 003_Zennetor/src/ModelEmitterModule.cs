@@ -35,7 +35,7 @@ namespace Zennetor
         private ParticleSystemShape m_particleSystemShape;
 
         private float m_lastTime;
-        private float m_remainParicleTime;
+        private float m_remainParticleTime;
 
         private Random m_random = new Random();
         private int m_particleInterval = 10;
@@ -65,17 +65,17 @@ namespace Zennetor
             m_particleSystemShape = new ParticleSystemShape();
             m_particleSystemShape.Initialize(particleSettings);
 
-            Model m_model = DynobFactory.Instance.ContentManager.Load<Model>(m_modelName);
+            Model model = DynobFactory.Instance.ContentManager.Load<Model>(m_modelName);
 
 
             //INITIALIZE THE VERTEX BUFFERS    
-            Matrix[] modelTransforms = new Matrix[m_model.Bones.Count];
+            Matrix[] modelTransforms = new Matrix[model.Bones.Count];
             // Absolute bone transforms put each mesh's vertices in model space, so all parts land
             // in one shared frame.
-            m_model.CopyAbsoluteBoneTransformsTo(modelTransforms);
+            model.CopyAbsoluteBoneTransformsTo(modelTransforms);
             int numVertices = 0;
             //1 first count the number of vertices
-            foreach (ModelMesh mesh in m_model.Meshes)
+            foreach (ModelMesh mesh in model.Meshes)
                 foreach (ModelMeshPart meshPart in mesh.MeshParts)
                     numVertices += meshPart.NumVertices;
             // Both buffers have one slot per vertex across all mesh parts, counted before copying
@@ -86,7 +86,7 @@ namespace Zennetor
 
             //and then copy the data to VertexBuffer
             int vertexIndex = 0;
-            foreach (ModelMesh mesh in m_model.Meshes)
+            foreach (ModelMesh mesh in model.Meshes)
             {
                 foreach (ModelMeshPart meshPart in mesh.MeshParts)
                 {
@@ -163,9 +163,9 @@ namespace Zennetor
             
             // Leftover time carries into the next frame so fractional intervals add up; with
             // interval 10 and 25 elapsed, 2 particles spawn and 5 carries over.
-            periodPassed += m_remainParicleTime;
+            periodPassed += m_remainParticleTime;
             int numOfParticles = (int)(periodPassed / m_particleInterval);
-            m_remainParicleTime = periodPassed - numOfParticles * m_particleInterval;
+            m_remainParticleTime = periodPassed - numOfParticles * m_particleInterval;
             for (int i = 0; i < numOfParticles; ++i)
             {
                 // Rounding a uniform value over 0 to n-1 gives the first and last vertex half the

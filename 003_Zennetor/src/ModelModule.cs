@@ -305,16 +305,16 @@ namespace Zennetor
             // XNA uses row vectors, so the order is scale, then rotate, then translate, then the
             // group transform, then the global transform. Z is left unscaled so the depth stays
             // the same.
-            Matrix B = Matrix.CreateScale(m_scale.Value) * Matrix.CreateFromQuaternion(m_rotation.BufferedValue) * 
+            Matrix transform = Matrix.CreateScale(m_scale.Value) * Matrix.CreateFromQuaternion(m_rotation.BufferedValue) * 
                 Matrix.CreateTranslation(new Vector3(m_translation.X * vrFishtankScale, m_translation.Y * vrFishtankScale, m_translation.Z));
     
             if (dynob.Group != null)
             {
-                B *= ((MatrixProperty)dynob.Group.GetPropertyByName("transform")).Value;
+                transform *= ((MatrixProperty)dynob.Group.GetPropertyByName("transform")).Value;
             }
-            B *= m_globalTransform.BufferedValue;
+            transform *= m_globalTransform.BufferedValue;
 
-            return B;
+            return transform;
         }
 
         /// <summary>

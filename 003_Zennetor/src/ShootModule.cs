@@ -56,10 +56,10 @@ namespace Zennetor
         {
             base.Update(time);
             // The first step is the full time since 0, which can trigger an early shot.
-            float theTime = (time - m_lastTime);
+            float elapsed = (time - m_lastTime);
             m_lastTime = time;
 
-            timeToNextShot += (double)theTime;
+            timeToNextShot += (double)elapsed;
             // Strictly greater, and the leftover is dropped, so shots drift by up to one frame
             // each.
             if (timeToNextShot > shootInterval.Value)

@@ -200,8 +200,8 @@ namespace Zennetor.Shapes
         );
 
 
-      int pixelUsed = m_lineShader.CurrentTechnique.Passes.Count;
-      for (int passCnt = 0; passCnt < pixelUsed; passCnt++)
+      int passCount = m_lineShader.CurrentTechnique.Passes.Count;
+      for (int passCnt = 0; passCnt < passCount; passCnt++)
       {
         EffectPass pass = m_lineShader.CurrentTechnique.Passes[passCnt];
         pass.Apply();
