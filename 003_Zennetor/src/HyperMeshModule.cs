@@ -264,8 +264,7 @@ namespace Zennetor
                         {
                             case "vertex":
                                 {
-                                    string tmp = child.Attribute("coords").Value;
-                                    string[] coords = tmp.Split(',');
+                                    string[] coords = child.Attribute("coords").Value.Split(',');
 
                                     // Coordinates use invariant-culture floats and are halved, for
                                     // example "1,-1,1,-1" becomes (0.5, -0.5, 0.5, -0.5).
@@ -281,8 +280,7 @@ namespace Zennetor
                                 }
                             case "edge":
                                 {
-                                    string tmp = child.Attribute("index").Value;
-                                    string[] indices = tmp.Split(',');
+                                    string[] indices = child.Attribute("index").Value.Split(',');
                                     int[] index = new int[2];
                                     // Edge indices must refer to vertices already listed; they are
                                     // not checked here and fail later during projection.

@@ -73,10 +73,9 @@ namespace Zennetor
     {
       base.Update(gameTime);
 
-      double currTime = gameTime;
       // Scale grows linearly over the first 20% of the duration, then stays full; at 10% of the
       // duration the scale is half.
-      double elapsed = (currTime - m_startTime) / m_duration;
+      double elapsed = (gameTime - m_startTime) / m_duration;
       double t = 0;
       if (elapsed < 0.2)
       {

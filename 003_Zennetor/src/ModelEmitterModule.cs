@@ -130,13 +130,12 @@ namespace Zennetor
             {
                 s = ((FloatProperty)dynob.GetPropertyByName("vrFishtankScale")).Value;
             }
-            Matrix T = 
+            return 
                         (Matrix.CreateScale(m_scale.Value) *//this gets the scale we want
                         Matrix.CreateFromQuaternion(m_rotation.Value) *//this gets the rotation we want
                         Matrix.CreateTranslation(new Vector3(m_translation.X * s, m_translation.Y * s, m_translation.Z )));
 
                                    
-            return T;
         }//GetTransform
 
 

@@ -74,8 +74,7 @@ namespace Zennetor
 
         public override Property Clone()
         {
-            QuaternionProperty newQuatProperty = new QuaternionProperty(this);
-            return newQuatProperty;
+            return new QuaternionProperty(this);
         }
 
         public QuaternionProperty(XElement node)
@@ -118,11 +117,10 @@ namespace Zennetor
         public override string ToString()
         {
             NumberFormatInfo i = CultureInfo.InvariantCulture.NumberFormat;
-            string s = m_Value[0].X.ToString(i) + ", " +
+            return m_Value[0].X.ToString(i) + ", " +
                 m_Value[0].Y.ToString(i) + ", " +
                 m_Value[0].Z.ToString(i) + ", " +
                 m_Value[0].W.ToString(i);
-            return s;
         }
 
         public override bool SetValueByString(string stringValue)

@@ -41,8 +41,7 @@ namespace Zennetor
     public Texture2D GetResource(string filename)
     {
       bool contains = m_textureHash.ContainsKey(filename);
-      Texture2D t = m_textureHash[filename];
-      return t;
+      return m_textureHash[filename];
     }
 
     static TextureManager()

@@ -49,8 +49,7 @@ namespace Zennetor
 
         public override Property Clone()
         {
-            Vector2Property newVector2Property = new Vector2Property(this);
-            return newVector2Property;
+            return new Vector2Property(this);
         }
 
         /// <summary>
@@ -95,10 +94,8 @@ namespace Zennetor
         public override string ToString()
         {
             NumberFormatInfo i = CultureInfo.InvariantCulture.NumberFormat;
-            string s = m_Value.X.ToString(i) + ", " + 
+            return m_Value.X.ToString(i) + ", " + 
                 m_Value.Y.ToString(i);
-
-            return s;
         }
     }
 }

@@ -127,9 +127,8 @@ namespace Zennetor
         {
             // Use the 'InvariantCulture' to enforce '.' as the decimal place seperator
             NumberFormatInfo numberInfo = CultureInfo.InvariantCulture.NumberFormat;
-            string valueStr = m_Value[0].X.ToString(numberInfo) + ", "
+            return m_Value[0].X.ToString(numberInfo) + ", "
                 + m_Value[0].Y.ToString(numberInfo) + ", " + m_Value[0].Z.ToString(numberInfo);
-            return valueStr;
         }
 
         public override void Flush()

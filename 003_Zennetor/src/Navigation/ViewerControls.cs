@@ -58,8 +58,7 @@ namespace Zennetor.Navigation
                 }
                 else
                 {
-                    KeyboardState keyState2 = Keyboard.GetState();
-                    if (keyState2.IsKeyDown(Keys.LeftAlt))
+                    if (keyState.IsKeyDown(Keys.LeftAlt))
                     {
                         // Zoom moves eye and look-at together along world Z, so the view direction
                         // is kept and only the distance to the scene changes.
