@@ -268,13 +268,13 @@ namespace Zennetor
 
                                     // Coordinates use invariant-culture floats and are halved, for
                                     // example "1,-1,1,-1" becomes (0.5, -0.5, 0.5, -0.5).
-                                    Vector4d temp = new Vector4d
+                                    Vector4d vertex = new Vector4d
                                         (float.Parse(coords[0], nfi) * 0.5f,
                                         float.Parse(coords[1], nfi) * 0.5f,
                                         float.Parse(coords[2], nfi) * 0.5f,
                                         float.Parse(coords[3], nfi) * 0.5f);
-                                    m_vertices4dOrig.Add(temp);
-                                    m_vertices4dTrans.Add(temp);
+                                    m_vertices4dOrig.Add(vertex);
+                                    m_vertices4dTrans.Add(vertex);
                                     m_vertices3d.Add(new Vector3(0, 0, 0));
                                     break;
                                 }
@@ -304,7 +304,7 @@ namespace Zennetor
             List<Vector4d> vertices = m_vertices4dTrans;
             m_transform4d.transform(ref vertices, m_vertices4dOrig);
             m_vertices4dTrans = vertices;
-            Vector4d temp;
+            Vector4d fromCamera;
             float len;
 
             Matrix4d basisT = m_camera4d.transformMatrix;
@@ -312,14 +312,14 @@ namespace Zennetor
             double dist = 1.0 / Math.Tan(m_camera4d.xFOV / 2.0f);
             for (int i = 0; i < m_vertices4dTrans.Count; i++)
             {
-                temp = m_vertices4dTrans[i] - m_camera4d.lookFrom;
+                fromCamera = m_vertices4dTrans[i] - m_camera4d.lookFrom;
                 // Perspective divide by depth along the camera's H axis. A vertex with zero depth
                 // there gives an infinite result.
-                len = (float)(dist / (temp * basisT.getHCol()));
+                len = (float)(dist / (fromCamera * basisT.getHCol()));
                 m_vertices3d[i] = new Vector3(
-                    len * (temp * basisT.getXCol()),
-                    len * (temp * basisT.getYCol()),
-                    len * (temp * basisT.getZCol())) * m_blowApart;
+                    len * (fromCamera * basisT.getXCol()),
+                    len * (fromCamera * basisT.getYCol()),
+                    len * (fromCamera * basisT.getZCol())) * m_blowApart;
             }
 
             for (int i = 0; i < m_edges.Count; i++)

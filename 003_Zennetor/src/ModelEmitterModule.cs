@@ -93,16 +93,16 @@ namespace Zennetor
                     //copy vertex data to vertexBufferTransformed
                     int vertexStride = meshPart.VertexBuffer.VertexDeclaration.VertexStride;
                     int vertexBufferSize = meshPart.NumVertices;
-                    Vector3[] vertex = new Vector3[vertexBufferSize];
+                    Vector3[] vertices = new Vector3[vertexBufferSize];
                     // Reads only the leading Vector3 of each vertex, stepping by the stride to
                     // skip the rest of the vertex data.
                     meshPart.VertexBuffer.GetData<Vector3>(
                                meshPart.VertexOffset * vertexStride,
-                               vertex, 0, meshPart.NumVertices, vertexStride);
+                               vertices, 0, meshPart.NumVertices, vertexStride);
 
                     for (int i = 0; i < vertexBufferSize; i++)
                     {
-                        m_vertexBuffer[i + vertexIndex] = Vector3.Transform(vertex[i], modelTransforms[mesh.ParentBone.Index]);
+                        m_vertexBuffer[i + vertexIndex] = Vector3.Transform(vertices[i], modelTransforms[mesh.ParentBone.Index]);
                         m_vertexBufferTransformed[i + vertexIndex] = m_vertexBuffer[i + vertexIndex];
                     }
                     // Advances the write offset so the next part is appended after this one in the

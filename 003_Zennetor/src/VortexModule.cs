@@ -80,20 +80,20 @@ namespace Zennetor
             {
                 // Picks a value from 0 to length (13), where 13 full turns make up the spiral's
                 // length. Bias 0.4 skews where along the spiral the samples land.
-                float radians = ((m_random.Between(0, 1f)).Bias(startBias)) * length;
-                float angleRadians = radians * MathHelper.TwoPi;
+                float turns = ((m_random.Between(0, 1f)).Bias(startBias)) * length;
+                float angleRadians = turns * MathHelper.TwoPi;
 
                 float speed = 0.07f;
 
-                // Goes from 1 at the spiral's start to 0 at its end; for example radians 6.5 gives
+                // Goes from 1 at the spiral's start to 0 at its end; for example turns 6.5 gives
                 // 0.5.
-                float normalisedRadians = (length - radians) / length;
+                float normalisedTurns = (length - turns) / length;
 
                 // The radius grows linearly toward maxRadius at the end of the spiral; for example
-                // radians 6.5 gives 0.035.
-                float radius = maxRadius * radians / length;
+                // turns 6.5 gives 0.035.
+                float radius = maxRadius * turns / length;
 
-                float particleStartSpeed = 0.001f + .02f * (normalisedRadians.Bias(0.2f));
+                float particleStartSpeed = 0.001f + .02f * (normalisedTurns.Bias(0.2f));
 
                 Vector3 position = new Vector3(particleStartSpeed, 0, -radius);
                 position =
