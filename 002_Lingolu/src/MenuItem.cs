@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Linq;
 using Zennetor;
 using Zennetor.Graphics;
-using Zennetor.Lib;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Content;
 using Microsoft.Xna.Framework.Graphics;

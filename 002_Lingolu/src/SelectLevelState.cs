@@ -1,8 +1,6 @@
 using Zennetor;
 using Zennetor.Graphics;
 using Microsoft.Xna.Framework.Content;
-using Zennetor.Particle;
-using Zennetor.Tweeners;
 using System.Collections.Generic;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;

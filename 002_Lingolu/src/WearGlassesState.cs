@@ -2,8 +2,6 @@ using System;
 using Zennetor;
 using Zennetor.Graphics;
 using Microsoft.Xna.Framework.Content;
-using Zennetor.Particle;
-using Zennetor.Tweeners;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
 using Microsoft.Xna.Framework.Input;
