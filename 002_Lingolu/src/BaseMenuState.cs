@@ -151,7 +151,7 @@ namespace Lingolu
 
 			if (m_fadeIn)
 			{
-				var deltaT = (float)(gameTime - m_fadeStartTime);
+				var deltaT = gameTime - m_fadeStartTime;
 				if (deltaT > m_fadeDuration)
 				{
 					m_fadeIn = false;
@@ -166,7 +166,7 @@ namespace Lingolu
 
 			if (m_fadeOut)
 			{
-				var deltaT = (float)(gameTime - m_fadeStartTime);
+				var deltaT = gameTime - m_fadeStartTime;
 				if (deltaT > m_fadeDuration)
 				{
 					m_fadeOut = false;
@@ -184,7 +184,7 @@ namespace Lingolu
 
 			if (m_isAnimating)
 			{
-				var animationDeltaT = (float)(gameTime - m_animationStartTime);
+				var animationDeltaT = gameTime - m_animationStartTime;
 				if (animationDeltaT > m_animationDuration)
 				{
 					m_isAnimating = false;
@@ -251,7 +251,7 @@ namespace Lingolu
 			
 					itemAnimFactor = (itemAnimFactor - 0.5f) * 2.0f;
 					
-					var transparency = (float)Math.Abs(itemAnimFactor);
+					var transparency = Math.Abs(itemAnimFactor);
 					transparency = Extensions.Bias(Math.Abs(transparency), 0.2f);
 					itemAnimFactor = Extensions.Bias(Math.Abs(itemAnimFactor), 0.3f) * Math.Sign(itemAnimFactor);
 					itemAnimFactor = itemAnimFactor / 2.0f + 0.5f;

@@ -522,7 +522,7 @@ namespace Lingolu
 
                 // Ceiling keeps the display at 1 until the time is fully gone. With 200 ms left
                 // this gives 1, so the level is lost only once m_countDownFloat reaches 0 or less.
-                m_countDown = (int)Math.Ceiling((float)m_countDownFloat / 1000.0f);
+                m_countDown = (int)Math.Ceiling(m_countDownFloat / 1000.0f);
                 if (m_countDown <= 10)
                 {
                     SoundManager.Instance.StartWarning();
@@ -549,17 +549,17 @@ namespace Lingolu
                         m_showRankingA = true;
                         // Levels are stored from 0 here, one below m_levelId. Grade values are 3
                         // for A, 2 for B and 1 for C.
-                        Advancement.Instance.SetNewRanking(m_levelId - 1, 3, (float)m_cTargetTime - (float)m_countDownFloat / 1000.0f);
+                        Advancement.Instance.SetNewRanking(m_levelId - 1, 3, (float)m_cTargetTime - m_countDownFloat / 1000.0f);
                     }
                     else if (m_countDown > m_cTargetTime - m_bTargetTime)
                     {
                         m_showRankingB = true;
-                        Advancement.Instance.SetNewRanking(m_levelId - 1, 2, (float)m_cTargetTime - (float)m_countDownFloat / 1000.0f);
+                        Advancement.Instance.SetNewRanking(m_levelId - 1, 2, (float)m_cTargetTime - m_countDownFloat / 1000.0f);
                     }
                     else
                     {
                         m_showRankingC = true;
-                        Advancement.Instance.SetNewRanking(m_levelId - 1, 1, (float)m_cTargetTime - (float)m_countDownFloat / 1000.0f);
+                        Advancement.Instance.SetNewRanking(m_levelId - 1, 1, (float)m_cTargetTime - m_countDownFloat / 1000.0f);
                     }
 
                     if (IsLastLevel())
@@ -658,7 +658,7 @@ namespace Lingolu
             m_levelStartTime = gameTime;
             // The countdown starts at cTargetTime seconds, stored in milliseconds.
             m_countDownFloat = m_cTargetTime * 1000;
-            m_countDown = (int)Math.Round((float)m_countDownFloat / 1000.0f);
+            m_countDown = (int)Math.Round(m_countDownFloat / 1000.0f);
             m_playerBurning.Value = false;
 
             m_showRankingA = false;
