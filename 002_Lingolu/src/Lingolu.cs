@@ -38,10 +38,9 @@ namespace Lingolu
             // Levels are read before anything else so m_levels is filled when MainMenuState
             // receives it in Initialize.
             string levelFileName = "lingolu.xml";
-            String resourcePath = levelFileName;
 
             GameDataLoader gameDataLoader = new GameDataLoader();
-            gameDataLoader.LoadGameData(resourcePath, m_levels);
+            gameDataLoader.LoadGameData(levelFileName, m_levels);
 
             InitializeViewSettings();
 

@@ -196,8 +196,7 @@ namespace Lingolu
 							VRFishtankScale (obstacle, ref obPos);
 
 							// Set special sound effect for near-by waft monster
-							Vector3 distancenew = playerPos - obPos;
-							float distancenewl = System.Math.Abs(distancenew.Length());
+							float distancenewl = System.Math.Abs((playerPos - obPos).Length());
 							// The value passed to Bias is 1 at distance 0 and falls to 0 at
 							// distance 0.2 and beyond. At distance 0.1 it is 0.5. The result is
 							// then scaled by 0.7 and the loudest monster wins.
@@ -232,8 +231,7 @@ namespace Lingolu
 							VRFishtankScale (obstacle, ref obPos);
 
 							// Set special sound effect for near-by devil
-							Vector3 distancenew = playerPos - obPos;
-							float distancenewl = System.Math.Abs(distancenew.Length());
+							float distancenewl = System.Math.Abs((playerPos - obPos).Length());
 							float wa = Zennetor.Extensions.Bias(System.Math.Max(0.0f, (1.0f - distancenewl * 5.0f)), 0.2f);
 							devilSeverity = System.Math.Max(devilSeverity, wa * 0.7f);
 

@@ -101,15 +101,13 @@ namespace Lingolu
 			// Check for key presses
 			for(PlayerIndex playerIndex = PlayerIndex.One; playerIndex <= PlayerIndex.Four; playerIndex++)
 			{
-				GamePadState a = GamePad.GetState (playerIndex);
-				GamePadButtons gamePadButtons = a.Buttons;
+				GamePadButtons gamePadButtons = GamePad.GetState (playerIndex).Buttons;
 				if (gamePadButtons.A == ButtonState.Pressed)
 				{
 					PlayerInfo.Instance.Index = playerIndex;
 					break;
 				}
-				GamePadState b = GamePad.GetState (playerIndex);
-				if (b.Buttons.B == ButtonState.Pressed)
+				if (GamePad.GetState (playerIndex).Buttons.B == ButtonState.Pressed)
 				{
 					PlayerInfo.Instance.Index = playerIndex;
 					break;
@@ -142,18 +140,15 @@ namespace Lingolu
 			}
 
 			// Wait for all keys to be cleared before arming this
-			KeyboardState state = Keyboard.GetState();
-			if (state.IsKeyUp(Keys.Space))
+			if (Keyboard.GetState().IsKeyUp(Keys.Space))
 			{
 				m_waitKeyUp = false;
 			}
-			GamePadState a2 = GamePad.GetState (PlayerInfo.Instance.Index);
-			if (a2.IsButtonUp (Buttons.A))
+			if (GamePad.GetState (PlayerInfo.Instance.Index).IsButtonUp (Buttons.A))
 			{
 				m_waitAButtonUp = false;
 			}
-			GamePadState b2 = GamePad.GetState (PlayerInfo.Instance.Index);
-			if (b2.IsButtonUp (Buttons.B))
+			if (GamePad.GetState (PlayerInfo.Instance.Index).IsButtonUp (Buttons.B))
 			{
 				m_waitBButtonUp = false;
 			}

@@ -54,12 +54,10 @@ namespace Lingolu
 			if(keyboardState.IsKeyUp(Keys.Space))
 				m_waitKeyUp = false;
 			
-			GamePadState state = GamePad.GetState(PlayerInfo.Instance.Index);
-			if(state.IsButtonUp(Buttons.A))
+			if(GamePad.GetState(PlayerInfo.Instance.Index).IsButtonUp(Buttons.A))
 				m_waitAButtonUp = false;
 			
-			GamePadState state1 = GamePad.GetState(PlayerInfo.Instance.Index);
-			if(state1.IsButtonUp(Buttons.B))
+			if(GamePad.GetState(PlayerInfo.Instance.Index).IsButtonUp(Buttons.B))
 				m_waitBButtonUp = false;
 			
 			if(!m_waitKeyUp && Keyboard.GetState().IsKeyDown(Keys.Space))
@@ -67,8 +65,7 @@ namespace Lingolu
 			
 			if(!m_waitAButtonUp)
 			{
-				GamePadState state2 = GamePad.GetState(PlayerInfo.Instance.Index);
-				if(state2.IsButtonDown(Buttons.A))
+				if(GamePad.GetState(PlayerInfo.Instance.Index).IsButtonDown(Buttons.A))
 				{
 					Active = false;
 				}
@@ -76,8 +73,7 @@ namespace Lingolu
 
 			if(!m_waitBButtonUp)
 			{
-				GamePadState state2 = GamePad.GetState(PlayerInfo.Instance.Index);
-				if(state2.IsButtonDown(Buttons.B))
+				if(GamePad.GetState(PlayerInfo.Instance.Index).IsButtonDown(Buttons.B))
 				{
 					Active = false;
 				}

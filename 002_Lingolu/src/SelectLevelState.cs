@@ -72,14 +72,12 @@ namespace Lingolu
 
 		public override void Update(float gameTime)
 		{
-			GamePadState state = GamePad.GetState(PlayerInfo.Instance.Index);
-			if(state.IsButtonUp(Buttons.B))
+			if(GamePad.GetState(PlayerInfo.Instance.Index).IsButtonUp(Buttons.B))
 				m_waitBButtonUp = false;
 
 			if(!m_waitBButtonUp)
 			{
-				GamePadState state2 = GamePad.GetState(PlayerInfo.Instance.Index);
-				if(state2.IsButtonDown(Buttons.B))
+				if(GamePad.GetState(PlayerInfo.Instance.Index).IsButtonDown(Buttons.B))
 				{
 					Active = false;
 					// Returning skips the base update so the menu takes no other input in the

@@ -45,8 +45,7 @@ namespace Lingolu
 			if(keyboardState.IsKeyUp(Keys.Space))
 				m_waitKeyUp = false;
 			
-			GamePadState state = GamePad.GetState(PlayerInfo.Instance.Index);
-			if(state.IsButtonUp(Buttons.A))
+			if(GamePad.GetState(PlayerInfo.Instance.Index).IsButtonUp(Buttons.A))
 				m_waitAButtonUp = false;
 			
 			// Before the welcome, whichever pad presses A or B first becomes the player's pad; the
@@ -55,15 +54,13 @@ namespace Lingolu
 			{
 				foreach (PlayerIndex playerIndex in Enum.GetValues(typeof(PlayerIndex)))
 				{
-					GamePadState state1 = GamePad.GetState(playerIndex);
-					GamePadButtons b = state1.Buttons;
+					GamePadButtons b = GamePad.GetState(playerIndex).Buttons;
 					if(b.A == ButtonState.Pressed)
 					{
 						PlayerInfo.Instance.Index = playerIndex;
 						break;
 					}
-					GamePadState state2 = GamePad.GetState(playerIndex);
-					if(state2.Buttons.B == ButtonState.Pressed)
+					if(GamePad.GetState(playerIndex).Buttons.B == ButtonState.Pressed)
 					{
 						PlayerInfo.Instance.Index = playerIndex;
 						break;
@@ -74,8 +71,7 @@ namespace Lingolu
 			var next = false;
 			if(!m_waitKeyUp)
 			{
-				var ks = Keyboard.GetState();
-				if(ks.IsKeyDown(Keys.Space))
+				if(Keyboard.GetState().IsKeyDown(Keys.Space))
 				{
 					next = true;
 				}
@@ -83,8 +79,7 @@ namespace Lingolu
 			
 			if(!next && m_waitAButtonUp == false)
 			{
-				GamePadState state1 = GamePad.GetState(PlayerInfo.Instance.Index);
-				if(state1.IsButtonDown(Buttons.A))
+				if(GamePad.GetState(PlayerInfo.Instance.Index).IsButtonDown(Buttons.A))
 				{
 					next = true;
 				}
