@@ -82,15 +82,15 @@ namespace Lingolu
 
             // Half-height of the visible area at the back of the world: tan(fov/2) times the
             // distance from the eye. With fov 0.6, tan(0.3) ≈ 0.309. If worldMin.Z were -0.5, the
-            // distance would be |0.6 - 0.005 - 0.5| = 0.095, giving a scale of about 0.029.
-            float scale = (float)Math.Tan(m_camera.FieldOfView/2)*(Math.Abs(m_camera.EyePosition.Z-0.005f +  worldMinProp.Value.Z));
+            // distance would be |0.6 - 0.005 - 0.5| = 0.095, giving a half-height of about 0.029.
+            float halfHeight = (float)Math.Tan(m_camera.FieldOfView/2)*(Math.Abs(m_camera.EyePosition.Z-0.005f +  worldMinProp.Value.Z));
 
             // Half-width follows from the aspect ratio, so the world box exactly fills the screen
             // at its far face.
-            float l = scale * m_camera.AspectRatio;
+            float halfWidth = halfHeight * m_camera.AspectRatio;
 
-            Vector3 worldMin = new Vector3(-l, -scale, worldMinProp.Value.Z);
-            Vector3 worldMax = new Vector3(l, scale, worldMaxProp.Value.Z);
+            Vector3 worldMin = new Vector3(-halfWidth, -halfHeight, worldMinProp.Value.Z);
+            Vector3 worldMax = new Vector3(halfWidth, halfHeight, worldMaxProp.Value.Z);
 
             worldMinProp.Value = worldMin;
             worldMaxProp.Value = worldMax;
@@ -289,15 +289,15 @@ namespace Lingolu
             if (m_stereoMode != StereoViewMode.Mono)
             {
                 float strength = 0.02f;
-                float speed1 = 1.7f;
+                float speed = 1.7f;
 
-                // gameTime is in milliseconds; t1 is in seconds. Each angle is a sum of two sines
+                // gameTime is in milliseconds; t is in seconds. Each angle is a sum of two sines
                 // in [-2, 2], so with strength 0.02 the tilt on each axis stays within ±0.04 rad.
-                float t1 = gameTime / 1000.0f;
-                float angle1 = (float)(Math.Sin(t1 * speed1) + Math.Sin(t1 * speed1 * 0.3 + 1));
-                float angle2 = (float)(Math.Sin(t1 * speed1 + 2.0f) + Math.Sin(t1 * speed1 * 0.3 + 0.5));
+                float t = gameTime / 1000.0f;
+                float angleX = (float)(Math.Sin(t * speed) + Math.Sin(t * speed * 0.3 + 1));
+                float angleY = (float)(Math.Sin(t * speed + 2.0f) + Math.Sin(t * speed * 0.3 + 0.5));
 
-                m_globalWaver = Quaternion.CreateFromAxisAngle(Vector3.UnitX, angle1 * strength) * Quaternion.CreateFromAxisAngle(Vector3.UnitY, angle2 * strength);
+                m_globalWaver = Quaternion.CreateFromAxisAngle(Vector3.UnitX, angleX * strength) * Quaternion.CreateFromAxisAngle(Vector3.UnitY, angleY * strength);
                 m_globalTransform.Value *= Matrix.CreateFromQuaternion(m_globalWaver);
             }
 
