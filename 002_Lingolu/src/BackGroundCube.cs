@@ -43,11 +43,11 @@ namespace Lingolu
 
             Vector3 min = m_worldMinProp.Value;
             Vector3 max = m_worldMaxProp.Value;
-            // Extents of the box, e.g. min (-4,-3,-10) and max (4,3,0) give width 8, depth 6,
-            // height 10. Note that "depth" is taken along Y and "height" along Z.
+            // Extents of the box, e.g. min (-4,-3,-10) and max (4,3,0) give width 8, height 6,
+            // depth 10. Note that "height" is taken along Y and "depth" along Z.
             float width = max.X - min.X;
-            float depth = max.Y - min.Y;
-            float height = max.Z - min.Z;
+            float height = max.Y - min.Y;
+            float depth = max.Z - min.Z;
 
             // 512x512 with a 24-bit depth buffer so the reflected scene is depth-tested while it
             // renders offscreen.
@@ -67,84 +67,84 @@ namespace Lingolu
                 SurfaceFormat.Color,
                 DepthFormat.Depth24);
                     
-            BackGroundCubeMaterial m_floorMaterial = new BackGroundCubeMaterial();
-            m_floorMaterial.Color = new Vector4(0.0f, 0.0f, 1.0f, 0.5f);
-            m_floorMaterial.Texture = m_floorReflectionRT;
-            m_floorMaterial.Initialize(reflectionEffect);
+            BackGroundCubeMaterial floorMaterial = new BackGroundCubeMaterial();
+            floorMaterial.Color = new Vector4(0.0f, 0.0f, 1.0f, 0.5f);
+            floorMaterial.Texture = m_floorReflectionRT;
+            floorMaterial.Initialize(reflectionEffect);
 
             // The ceiling reuses the floor's render target rather than owning one, and reads it
             // with Y flipped and the speed reversed.
-            BackGroundCubeMaterial m_ceilingMaterial = new BackGroundCubeMaterial();
-            m_ceilingMaterial.Color = new Vector4(0.0f, 0.0f, 1.0f, 0.5f);
-            m_ceilingMaterial.Texture = m_floorReflectionRT;
-            m_ceilingMaterial.Speed = -1.0f;
-            m_ceilingMaterial.InvertY = true;
-            m_ceilingMaterial.Initialize(reflectionEffect);
+            BackGroundCubeMaterial ceilingMaterial = new BackGroundCubeMaterial();
+            ceilingMaterial.Color = new Vector4(0.0f, 0.0f, 1.0f, 0.5f);
+            ceilingMaterial.Texture = m_floorReflectionRT;
+            ceilingMaterial.Speed = -1.0f;
+            ceilingMaterial.InvertY = true;
+            ceilingMaterial.Initialize(reflectionEffect);
 
             // Both side walls sample the same side render target; the left one flips Y and the
             // right one reverses the speed, so one render serves both walls.
-            BackGroundCubeMaterial m_leftSideMaterial = new BackGroundCubeMaterial();
-            m_leftSideMaterial.Color = new Vector4(0.0f, 0.0f, 1.0f, 0.5f);
-            m_leftSideMaterial.Texture = m_sideReflectionRT;
-            m_leftSideMaterial.InvertY = true;
-            m_leftSideMaterial.Side = true;
-            m_leftSideMaterial.Initialize(reflectionEffect);
+            BackGroundCubeMaterial leftSideMaterial = new BackGroundCubeMaterial();
+            leftSideMaterial.Color = new Vector4(0.0f, 0.0f, 1.0f, 0.5f);
+            leftSideMaterial.Texture = m_sideReflectionRT;
+            leftSideMaterial.InvertY = true;
+            leftSideMaterial.Side = true;
+            leftSideMaterial.Initialize(reflectionEffect);
 
-            BackGroundCubeMaterial m_rightSideMaterial = new BackGroundCubeMaterial();
-            m_rightSideMaterial.Color = new Vector4(0.0f, 0.0f, 1.0f, 0.5f);
-            m_rightSideMaterial.Texture = m_sideReflectionRT;
-            m_rightSideMaterial.Side = true;
-            m_rightSideMaterial.Speed = -1.0f;
-            m_rightSideMaterial.Initialize(reflectionEffect);
+            BackGroundCubeMaterial rightSideMaterial = new BackGroundCubeMaterial();
+            rightSideMaterial.Color = new Vector4(0.0f, 0.0f, 1.0f, 0.5f);
+            rightSideMaterial.Texture = m_sideReflectionRT;
+            rightSideMaterial.Side = true;
+            rightSideMaterial.Speed = -1.0f;
+            rightSideMaterial.Initialize(reflectionEffect);
 
-            BackGroundCubeMaterial m_backMaterial = new BackGroundCubeMaterial();
-            m_backMaterial.Color = new Vector4(0.0f, 0.0f, 1.0f, 0.5f);
+            BackGroundCubeMaterial backMaterial = new BackGroundCubeMaterial();
+            backMaterial.Color = new Vector4(0.0f, 0.0f, 1.0f, 0.5f);
             // The back wall has no reflection texture and uses the grid effect instead of the
             // reflection effect.
-            m_backMaterial.Texture = null;
-            m_backMaterial.InvertY = true;
-            m_backMaterial.Side = true;
-            m_backMaterial.Speed = 0.50f;
+            backMaterial.Texture = null;
+            backMaterial.InvertY = true;
+            backMaterial.Side = true;
+            backMaterial.Speed = 0.50f;
 
-            m_backMaterial.Initialize(gridEffect);
-            m_backShape.Material = m_backMaterial;            
+            backMaterial.Initialize(gridEffect);
+            m_backShape.Material = backMaterial;            
             m_backShape.Initialize(DynobFactory.Instance.ContentManager, graphicsManager, "xyplane");
             // The plane is scaled before it is moved, so the scale stays about the origin; the
             // back wall sits at the far end of the box, at min.Z.
             m_backShape.Transform =
-                Matrix.CreateScale(width, depth, 1) *
+                Matrix.CreateScale(width, height, 1) *
                 Matrix.CreateTranslation(new Vector3(0, 0, min.Z));
 
-            m_floorShape.Material = m_floorMaterial;            
+            m_floorShape.Material = floorMaterial;            
             m_floorShape.Initialize(DynobFactory.Instance.ContentManager, graphicsManager, "xyplane");            
             // Scale, then rotate the plane onto the horizontal, then drop it to the bottom of the
             // box at min.Y. The order matters because XNA multiplies row vectors from left to
             // right.
             m_floorShape.Transform =
-                Matrix.CreateScale(width, height, 1) *
+                Matrix.CreateScale(width, depth, 1) *
                 Matrix.CreateRotationX(-MathHelper.PiOver2) *
                 Matrix.CreateTranslation(new Vector3(0, min.Y, 0));
 
-            m_leftSideShape.Material = m_leftSideMaterial;
+            m_leftSideShape.Material = leftSideMaterial;
             m_leftSideShape.Initialize(DynobFactory.Instance.ContentManager, graphicsManager, "xyplane");
-            // The side walls get height along their local X, which becomes world Z after the
+            // The side walls get depth along their local X, which becomes world Z after the
             // quarter turn about Y.
             m_leftSideShape.Transform =
-                Matrix.CreateScale(height, depth, 1) *
+                Matrix.CreateScale(depth, height, 1) *
                 Matrix.CreateRotationY(MathHelper.PiOver2) *
                 Matrix.CreateTranslation(new Vector3(min.X, 0, 0));
 
-            m_rightSideShape.Material = m_rightSideMaterial;
+            m_rightSideShape.Material = rightSideMaterial;
             m_rightSideShape.Initialize(DynobFactory.Instance.ContentManager, graphicsManager, "xyplane");
             m_rightSideShape.Transform =
-                Matrix.CreateScale(height, depth, 1) *
+                Matrix.CreateScale(depth, height, 1) *
                 Matrix.CreateRotationY(-MathHelper.PiOver2) *
                 Matrix.CreateTranslation(new Vector3(max.X, 0, 0));
 
-            m_ceilingShape.Material = m_ceilingMaterial;
+            m_ceilingShape.Material = ceilingMaterial;
             m_ceilingShape.Initialize(DynobFactory.Instance.ContentManager, graphicsManager, "xyplane");
             m_ceilingShape.Transform =
-                Matrix.CreateScale(width, height, 1) *
+                Matrix.CreateScale(width, depth, 1) *
                 Matrix.CreateRotationX(MathHelper.PiOver2) *
                 Matrix.CreateTranslation(new Vector3(0, max.Y, 0));
 
@@ -175,11 +175,11 @@ namespace Lingolu
             m_sideCamera.FarPlaneDistance = camera.FarPlaneDistance;
             m_sideCamera.AspectRatio = camera.AspectRatio;
             m_sideCamera.FieldOfView = camera.FieldOfView;
-            // Sized height by depth, which matches the side walls' scale, so the render fills each
+            // Sized depth by height, which matches the side walls' scale, so the render fills each
             // side plane exactly.
             m_sideCamera.ProjectionMatrix = Matrix.CreateOrthographic(
-                height,
                 depth,
+                height,
                 camera.NearPlaneDistance,
                 camera.FarPlaneDistance);
             m_sideCamera.UpVector = new Vector3(0, 1, 0);
