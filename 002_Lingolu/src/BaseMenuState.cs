@@ -272,10 +272,10 @@ namespace Lingolu
 				// a fade-in back from a selected submenu, they move toward Z 0.6.
 				if (m_fadeIn && !m_isStacked)
 				{
-					float factor = -1;
-					rightStart.Z = factor + m_fadeFactor * (rightStart.Z - factor);
-					leftStart.Z = factor + m_fadeFactor * (leftStart.Z - factor);
-					middleStart.Z = factor + m_fadeFactor * (middleStart.Z - factor);
+					float startZ = -1;
+					rightStart.Z = startZ + m_fadeFactor * (rightStart.Z - startZ);
+					leftStart.Z = startZ + m_fadeFactor * (leftStart.Z - startZ);
+					middleStart.Z = startZ + m_fadeFactor * (middleStart.Z - startZ);
 				}
 
 				if (m_fadeOut || (m_fadeIn && m_isStacked))
@@ -287,10 +287,10 @@ namespace Lingolu
 						m_fadeFactor = 1 - m_fadeFactor;
 					}
 
-					float factor = 0.6f;
-					rightStart.Z = rightStart.Z + m_fadeFactor * (factor - rightStart.Z);
-					leftStart.Z = leftStart.Z + m_fadeFactor * (factor - leftStart.Z);
-					middleStart.Z = middleStart.Z + m_fadeFactor * (factor - middleStart.Z);
+					float endZ = 0.6f;
+					rightStart.Z = rightStart.Z + m_fadeFactor * (endZ - rightStart.Z);
+					leftStart.Z = leftStart.Z + m_fadeFactor * (endZ - leftStart.Z);
+					middleStart.Z = middleStart.Z + m_fadeFactor * (endZ - middleStart.Z);
 				}
 
 				if (m_direction > 0)

@@ -43,12 +43,12 @@ namespace Lingolu
 
 		public override void OnStart(float gameTime)
 		{
-			var lvl = ((IntProperty)((GlobalProperties.Instance.GetPropertyByName("currentLevel")))).Value;
+			var currentLevel = ((IntProperty)((GlobalProperties.Instance.GetPropertyByName("currentLevel")))).Value;
 
 			var item = m_menuItems[0];
 			// Rotates the list until the current level is at the front, keeping order, so 1..10
 			// with level 4 current becomes 4..10,1,2,3. If no item has that id this never ends.
-			while(item.LevelDesc.LevelId != lvl)
+			while(item.LevelDesc.LevelId != currentLevel)
 			{
 				m_menuItems.RemoveAt(0);
 				m_menuItems.Add(item);

@@ -158,13 +158,13 @@ namespace Lingolu
             mi.Name = "Stereo Instructions";
             mi.Initialize(content, () =>
             {
-                DisplayPictureState s = new DisplayPictureState("stereo_instructions");
-                s.Initialize(camera);
+                DisplayPictureState displayPictureState = new DisplayPictureState("stereo_instructions");
+                displayPictureState.Initialize(camera);
                 // End the state on top of the stack before pushing the picture so its dialog is
                 // hidden; the picture gets OnStart only after the push.
                 stateStack.Peek().OnEnd();
-                stateStack.Push(s);
-                s.OnStart(m_currentTime);
+                stateStack.Push(displayPictureState);
+                displayPictureState.OnStart(m_currentTime);
             }
             );
             TextToTexture.Instance.Border = new Vector2(10, 20);
