@@ -122,11 +122,11 @@ namespace Lingolu
 			targetZ = System.Math.Min(targetZ, 0.8f);
 			m_position.Value = new Vector3(0.5f, 0.2f, targetZ);
 
-			float rebounceTime = m_runningTime / fadeDuration;
-			rebounceTime = System.Math.Min(1.0f, rebounceTime);
-			m_scale.Value = new Vector3(m_targetScale.X, m_targetScale.Y, m_targetScale.Z) * rebounceTime;
+			float progress = m_runningTime / fadeDuration;
+			progress = System.Math.Min(1.0f, progress);
+			m_scale.Value = new Vector3(m_targetScale.X, m_targetScale.Y, m_targetScale.Z) * progress;
 			
-			m_alpha.Value = Extensions.Bias(rebounceTime, 0.2f);
+			m_alpha.Value = Extensions.Bias(progress, 0.2f);
 
 			// Shown once per start, when the fade has ended. m_shakeEffect blocks any repeat.
 			if ((m_runningTime > fadeDuration) && m_shakeEffect)

@@ -86,18 +86,18 @@ namespace Lingolu
 
             m_runningTime += interval;
 
-            float time0 = 2500.0f;
-            float time1 = 500;
+            float logoDuration = 2500.0f;
+            float gameByDuration = 500;
 
             // LOGO
 
-            float t = m_runningTime/time0;
+            float t = m_runningTime/logoDuration;
             // z moves from -2 at 0 ms to 0.8 at 2500 ms (-2 + 2.8), then holds at 0.8.
             t = -2 + 2.8f * t;
             t = MathHelper.Min(t, 0.8f);
             m_position.Value = new Vector3(0.5f, 0.5f, t);
 
-            t = m_runningTime / time0;
+            t = m_runningTime / logoDuration;
             t = MathHelper.Min(1, t);
             m_scale.Value = t * m_targetScale;
 
@@ -111,11 +111,11 @@ namespace Lingolu
 
             // GAME BY
 
-            if(m_runningTime>time0)
+            if(m_runningTime>logoDuration)
             {
                 // After 2500 ms, x moves from -0.25 to 0.5 over 500 ms. Until then the credit
                 // stays at its start position x = -1.
-                t = (m_runningTime-time0) / time1;
+                t = (m_runningTime-logoDuration) / gameByDuration;
                 t = MathHelper.Min(1, t);
 
                 m_gameByPosition.Value = new Vector3(-0.25f+0.75f*t, 0.1f, 0.5f);

@@ -54,8 +54,8 @@ namespace Lingolu
 			{
 				foreach (PlayerIndex playerIndex in Enum.GetValues(typeof(PlayerIndex)))
 				{
-					GamePadButtons b = GamePad.GetState(playerIndex).Buttons;
-					if(b.A == ButtonState.Pressed)
+					GamePadButtons gamePadButtons = GamePad.GetState(playerIndex).Buttons;
+					if(gamePadButtons.A == ButtonState.Pressed)
 					{
 						PlayerInfo.Instance.Index = playerIndex;
 						break;
