@@ -135,9 +135,9 @@ namespace Lingolu
         /// <summary>
         /// Check for collisions between the given Dynob and all other Dynobs
         /// </summary>
-        /// <param name="dynob"></param>
+        /// <param name="player"></param>
         /// <returns></returns>
-        public bool	CollisionTest(Dynob dynob)
+        public bool	CollisionTest(Dynob player)
         {
             var collisionDetected = false;
 
@@ -145,11 +145,11 @@ namespace Lingolu
 
 			// Positions are compared in the space given by the global toRealWorldPosition matrix,
 			// not in raw property space.
-			Matrix m = ((MatrixProperty)GlobalProperties.Instance.GetPropertyByName("toRealWorldPosition")).Value;
-			Vector3 playerPos = Vector3.Transform (((Vector3Property)dynob.GetPropertyByName ("position")).Value, m);
+			Matrix toRealWorld = ((MatrixProperty)GlobalProperties.Instance.GetPropertyByName("toRealWorldPosition")).Value;
+			Vector3 playerPos = Vector3.Transform (((Vector3Property)player.GetPropertyByName ("position")).Value, toRealWorld);
 			BoolProperty stereoMode = (BoolProperty)GlobalProperties.Instance.GetPropertyByName("stereoMode");
 			if (stereoMode.Value) {	
-				VRFishtankScale (dynob, ref playerPos);
+				VRFishtankScale (player, ref playerPos);
 			}
 
 			float devilSeverity = 0.0f;
@@ -170,7 +170,7 @@ namespace Lingolu
 					// Evil sphere
 					case "evilSphere" :
 						{
-							Vector3 obPos = Vector3.Transform (((Vector3Property)obstacle.GetPropertyByName ("position")).Value, m);
+							Vector3 obPos = Vector3.Transform (((Vector3Property)obstacle.GetPropertyByName ("position")).Value, toRealWorld);
 							VRFishtankScale (obstacle, ref obPos);
 
 							// Get distance between walking sphere and obstacle sphere
@@ -179,7 +179,7 @@ namespace Lingolu
 							if (distance < obstacleRadius + terrainthickness)
 							{
 								collisionDetected = true;
-								var speed = (FloatProperty)dynob.GetPropertyByName("speed");
+								var speed = (FloatProperty)player.GetPropertyByName("speed");
 								// A negative speed sends the player back from the sphere. The
 								// shake magnitude is |-2.5 * 0.2| = 0.5.
 								speed.Value =  -2.5f;
@@ -192,30 +192,30 @@ namespace Lingolu
 
 					case "waftMonster" :
 						{
-							Vector3 obPos = Vector3.Transform (((Vector3Property)obstacle.GetPropertyByName ("position")).Value, m);
+							Vector3 obPos = Vector3.Transform (((Vector3Property)obstacle.GetPropertyByName ("position")).Value, toRealWorld);
 							VRFishtankScale (obstacle, ref obPos);
 
 							// Set special sound effect for near-by waft monster
-							float distancenewl = System.Math.Abs((playerPos - obPos).Length());
+							float distance = System.Math.Abs((playerPos - obPos).Length());
 							// The value passed to Bias is 1 at distance 0 and falls to 0 at
 							// distance 0.2 and beyond. At distance 0.1 it is 0.5. The result is
 							// then scaled by 0.7 and the loudest monster wins.
-							float wa = Zennetor.Extensions.Bias(System.Math.Max(0.0f, (1.0f - distancenewl * 5.0f)), 0.2f);
-							waftMonsterSeverity = System.Math.Max(waftMonsterSeverity, wa * 0.7f);
+							float proximity = Zennetor.Extensions.Bias(System.Math.Max(0.0f, (1.0f - distance * 5.0f)), 0.2f);
+							waftMonsterSeverity = System.Math.Max(waftMonsterSeverity, proximity * 0.7f);
 
 							// Attack!
-							var wafting = (BoolProperty)dynob.GetPropertyByName("wafting");
+							var wafting = (BoolProperty)player.GetPropertyByName("wafting");
 							// A new attack starts only while the player is not already wafting.
 							// While wafting, the volume is held at 0.5 or more.
 							if (wafting.Value == false)
 							{
 								var obstacleRadius = 0.5f * ((Vector3Property)obstacle.GetPropertyByName("scale")).Value.X;
-								if (distancenewl < obstacleRadius + terrainthickness)
+								if (distance < obstacleRadius + terrainthickness)
 								{
 									// Do the attack!
 									collisionDetected = true;
 									var waftAttack = (WaftAttack)obstacle.GetModuleByName("waftAttack");
-									waftAttack.DoAttack(dynob);
+									waftAttack.DoAttack(player);
 								}
 							}
 							else
@@ -227,27 +227,27 @@ namespace Lingolu
 
 					case "devil":
 						{
-							Vector3 obPos = Vector3.Transform (((Vector3Property)obstacle.GetPropertyByName ("position")).Value, m);
+							Vector3 obPos = Vector3.Transform (((Vector3Property)obstacle.GetPropertyByName ("position")).Value, toRealWorld);
 							VRFishtankScale (obstacle, ref obPos);
 
 							// Set special sound effect for near-by devil
-							float distancenewl = System.Math.Abs((playerPos - obPos).Length());
-							float wa = Zennetor.Extensions.Bias(System.Math.Max(0.0f, (1.0f - distancenewl * 5.0f)), 0.2f);
-							devilSeverity = System.Math.Max(devilSeverity, wa * 0.7f);
+							float distance = System.Math.Abs((playerPos - obPos).Length());
+							float proximity = Zennetor.Extensions.Bias(System.Math.Max(0.0f, (1.0f - distance * 5.0f)), 0.2f);
+							devilSeverity = System.Math.Max(devilSeverity, proximity * 0.7f);
 
 							// Attack!
-							var burning = (BoolProperty)dynob.GetPropertyByName("burning");
+							var burning = (BoolProperty)player.GetPropertyByName("burning");
 							// A fire attack starts only while the player is not burning. While
 							// burning, the devil volume is held at 0.5 or more.
 							if (burning.Value == false)
 							{
 								var obstacleRadius = 0.5f * ((Vector3Property)obstacle.GetPropertyByName("scale")).Value.X;
-								if (distancenewl < obstacleRadius + terrainthickness)
+								if (distance < obstacleRadius + terrainthickness)
 								{
 									// Do the attack!
 									collisionDetected = true;
 									var fireAttack = (FireAttack)obstacle.GetModuleByName("fireAttack");
-									fireAttack.DoAttack(dynob);
+									fireAttack.DoAttack(player);
 
 									SoundManager.Instance.DevilAttack();
 								}
@@ -261,7 +261,7 @@ namespace Lingolu
 
 					case "spikeSphere":
 						{
-							Vector3 obPos = Vector3.Transform (((Vector3Property)obstacle.GetPropertyByName ("position")).Value, m);
+							Vector3 obPos = Vector3.Transform (((Vector3Property)obstacle.GetPropertyByName ("position")).Value, toRealWorld);
 							VRFishtankScale (obstacle, ref obPos);
 
 							// Get distance between walking sphere and spike sphere
@@ -271,7 +271,7 @@ namespace Lingolu
 							{
 								// Explode.
 								var explosion = new ExplosionEvent(2500);
-								explosion.Initialize(dynob);
+								explosion.Initialize(player);
 								EffectEventManager.Instance.AddEffectEvent(explosion);
 
 								SoundManager.Instance.Explosion();
@@ -279,7 +279,7 @@ namespace Lingolu
 								collisionDetected = true;
 								// A spike sphere hit kills the player's sphere and starts a 2500
 								// explosion event with its sound.
-								dynob.Dead = true;
+								player.Dead = true;
 							}
 						}
 						break;
