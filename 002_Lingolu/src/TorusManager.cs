@@ -23,7 +23,7 @@ namespace Lingolu
         /// </summary>
         private Vector3 m_highlight = new Vector3(0.2f, 0.5f, 0.9f);
 
-        private Dynob m_lastCollidingTorus;
+        private Dynob m_lastTestedTorus;
         private int m_lastTorusPlaneSign;
         private float m_burningStartTime;
         private bool m_playerBurning;
@@ -114,7 +114,7 @@ namespace Lingolu
             // The side is compared with the one seen in the last test of the same torus, so the
             // first test of a newly active torus only records it. The crossing has to be inside
             // the hole without touching the ring.
-            if (torus == m_lastCollidingTorus && planeSign != m_lastTorusPlaneSign && !touching && axisDistance < ringRadius - tubeRadius)
+            if (torus == m_lastTestedTorus && planeSign != m_lastTorusPlaneSign && !touching && axisDistance < ringRadius - tubeRadius)
             {
                 ((Vector3Property)torus.GetPropertyByName("color")).Reset();
                 m_activeTorusIndex++;
@@ -126,7 +126,7 @@ namespace Lingolu
                 SoundManager.Instance.TorusFlyThrough();
             }
 
-            m_lastCollidingTorus = torus;
+            m_lastTestedTorus = torus;
             m_lastTorusPlaneSign = planeSign;
         }
 
@@ -141,7 +141,7 @@ namespace Lingolu
         public void Reset()
         {
             m_playerBurning = false;
-            m_lastCollidingTorus = null;
+            m_lastTestedTorus = null;
 
             m_torusList.ForEach(torus => torus.Reset());
 
@@ -176,13 +176,13 @@ namespace Lingolu
             Matrix globalTransform = ((MatrixProperty)GlobalProperties.Instance.GetPropertyByName("globalTransform")).BufferedValue;
 
             position = Vector3.Transform(position, toRealWorld);
-            float s = 1.0f;
+            float fishtankScale = 1.0f;
             if (((BoolProperty)dynob.GetPropertyByName("vrFishtank")).Value && ((BoolProperty)GlobalProperties.Instance.GetPropertyByName("stereoMode")).Value)
             {
-                s = ((FloatProperty)dynob.GetPropertyByName("vrFishtankScale")).Value;
+                fishtankScale = ((FloatProperty)dynob.GetPropertyByName("vrFishtankScale")).Value;
             }
-            position.X = position.X * s;
-            position.Y = position.Y * s;
+            position.X = position.X * fishtankScale;
+            position.Y = position.Y * fishtankScale;
             position = Vector3.Transform(position, globalTransform);
 
             return position;
