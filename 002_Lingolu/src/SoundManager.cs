@@ -132,9 +132,9 @@ namespace Lingolu
 			m_waftMonster.Play();
 		}
 		
-		public void WaftMonsterVolume(float v)
+		public void WaftMonsterVolume(float volume)
 		{
-			m_waftMonster.Volume = v;
+			m_waftMonster.Volume = volume;
 		}
 
 		public void StartDevil()
@@ -142,9 +142,9 @@ namespace Lingolu
 			m_devil.Play();
 		}
 		
-		public void DevilVolume(float v)
+		public void DevilVolume(float volume)
 		{
-			m_devil.Volume = v;
+			m_devil.Volume = volume;
 		}
 		
 		private SoundEffect m_hitTorusSound;

@@ -87,9 +87,9 @@ namespace Lingolu
                     XmlSerializer serializer = new XmlSerializer(typeof(RankingData));
                     m_rankingData = (RankingData)serializer.Deserialize(stream);
                 }
-                catch (Exception ex2)
+                catch (Exception ex)
                 {
-                    ErrorHandler.Report(ex2.Message);
+                    ErrorHandler.Report(ex.Message);
                     return;
                 }
                 finally
@@ -136,7 +136,7 @@ namespace Lingolu
                     XmlSerializer serializer = new XmlSerializer(typeof(RankingData));
                     serializer.Serialize(stream, m_rankingData);
                 }
-                catch (Exception ex2)
+                catch (Exception ex)
                 {
                     return;
                 }
