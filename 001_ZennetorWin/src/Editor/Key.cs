@@ -74,17 +74,17 @@ namespace ZennetorWin.Editor
 
                 if (Track.Type == Track.TrackType.Movement)
                 {
-                    Path3DMovement m = (Path3DMovement)m_track.Tag;
-                    CurveKey k1 = m.XPath.Keys[m_index];
-                    CurveKey k2 = m.YPath.Keys[m_index];
-                    CurveKey k3 = m.ZPath.Keys[m_index];
-                    return k1.Value.ToString(numberformat, format) + ", " + k2.Value.ToString(numberformat, format) + ", " + k3.Value.ToString(numberformat, format);
+                    Path3DMovement path = (Path3DMovement)m_track.Tag;
+                    CurveKey xKey = path.XPath.Keys[m_index];
+                    CurveKey yKey = path.YPath.Keys[m_index];
+                    CurveKey zKey = path.ZPath.Keys[m_index];
+                    return xKey.Value.ToString(numberformat, format) + ", " + yKey.Value.ToString(numberformat, format) + ", " + zKey.Value.ToString(numberformat, format);
                 }
                 else if (Track.Type == Track.TrackType.Rotation)
                 {
-                    QuatCurveSegment k4 = (QuatCurveSegment)m_tag;
-                    Vector4 aa = k4.Q.ToAxisAngle();
-                    return aa.X.ToString(numberformat, format) + ", " + aa.Y.ToString(numberformat, format) + ", " + aa.Z.ToString(numberformat, format) + ", " + (aa.W * (180 / Math.PI)).ToString(numberformat, format);
+                    QuatCurveSegment segment = (QuatCurveSegment)m_tag;
+                    Vector4 axisAngle = segment.Q.ToAxisAngle();
+                    return axisAngle.X.ToString(numberformat, format) + ", " + axisAngle.Y.ToString(numberformat, format) + ", " + axisAngle.Z.ToString(numberformat, format) + ", " + (axisAngle.W * (180 / Math.PI)).ToString(numberformat, format);
 
                 }
 
@@ -108,21 +108,21 @@ namespace ZennetorWin.Editor
             {
                 if (Track.Type == Track.TrackType.Movement)
                 {
-                    Path3DMovement m = Track.Tag as Path3DMovement;
+                    Path3DMovement path = Track.Tag as Path3DMovement;
                     Vector3 newvalue = value.TryParseVector3(out failed);
                     if (!failed)
                     {
-                        CurveKey k1 = m.XPath.Keys[m_index];
-                        CurveKey k2 = m.YPath.Keys[m_index];
-                        CurveKey k3 = m.ZPath.Keys[m_index];
-                        k1.Value = newvalue.X;
-                        k2.Value = newvalue.Y;
-                        k3.Value = newvalue.Z;
+                        CurveKey xKey = path.XPath.Keys[m_index];
+                        CurveKey yKey = path.YPath.Keys[m_index];
+                        CurveKey zKey = path.ZPath.Keys[m_index];
+                        xKey.Value = newvalue.X;
+                        yKey.Value = newvalue.Y;
+                        zKey.Value = newvalue.Z;
                         // Tangents are recomputed after changing values so the smooth curve passes
                         // through the new point.
-                        m.XPath.ComputeTangents(CurveTangent.Smooth);
-                        m.YPath.ComputeTangents(CurveTangent.Smooth);
-                        m.ZPath.ComputeTangents(CurveTangent.Smooth);
+                        path.XPath.ComputeTangents(CurveTangent.Smooth);
+                        path.YPath.ComputeTangents(CurveTangent.Smooth);
+                        path.ZPath.ComputeTangents(CurveTangent.Smooth);
                     }
 
 
@@ -133,14 +133,14 @@ namespace ZennetorWin.Editor
                     Vector4 newvalue = value.TryParseVector4(out failed);
                     if (!failed)
                     {
-                        QuatCurveSegment k4 = m_tag as QuatCurveSegment;
+                        QuatCurveSegment segment = m_tag as QuatCurveSegment;
                         // Text gives the angle in degrees; it is converted to radians, e.g. 90
                         // becomes pi/2.
                         Quaternion q = Quaternion.CreateFromAxisAngle(new Vector3(newvalue.X, newvalue.Y, newvalue.Z), (float)((newvalue.W / 180) * Math.PI));
                         q.Normalize();
-                        k4.Q = q;
-                        Path3DMovement m = Track.Tag as Path3DMovement;
-                        m.RotationCurve.ComputeTangents();
+                        segment.Q = q;
+                        Path3DMovement path = Track.Tag as Path3DMovement;
+                        path.RotationCurve.ComputeTangents();
                     }
                 }
 
@@ -156,30 +156,30 @@ namespace ZennetorWin.Editor
         /// </summary>
         public void SetNewPosition()
         {
-            Modifier mod = (Modifier)m_track.Tag;
-            if (mod is Path3DMovement)
+            Modifier modifier = (Modifier)m_track.Tag;
+            if (modifier is Path3DMovement)
             {
-                Path3DMovement m = mod as Path3DMovement;
+                Path3DMovement path = modifier as Path3DMovement;
 
                 if (m_track.Type == Track.TrackType.Movement)
                 {
-                    CurveKey k1 = m.XPath.Keys[m_index];
-                    m.XPath.Keys.RemoveAt(m_index);
-                    m.XPath.Keys.Add(new CurveKey(m_time, k1.Value));
-                    k1 = m.YPath.Keys[m_index];
-                    m.YPath.Keys.RemoveAt(m_index);
-                    m.YPath.Keys.Add(new CurveKey(m_time, k1.Value));
-                    k1 = m.ZPath.Keys[m_index];
-                    m.ZPath.Keys.RemoveAt(m_index);
-                    m.ZPath.Keys.Add(new CurveKey(m_time, k1.Value));
-                    m.XPath.ComputeTangents(CurveTangent.Smooth);
-                    m.YPath.ComputeTangents(CurveTangent.Smooth);
-                    m.ZPath.ComputeTangents(CurveTangent.Smooth);
+                    CurveKey oldKey = path.XPath.Keys[m_index];
+                    path.XPath.Keys.RemoveAt(m_index);
+                    path.XPath.Keys.Add(new CurveKey(m_time, oldKey.Value));
+                    oldKey = path.YPath.Keys[m_index];
+                    path.YPath.Keys.RemoveAt(m_index);
+                    path.YPath.Keys.Add(new CurveKey(m_time, oldKey.Value));
+                    oldKey = path.ZPath.Keys[m_index];
+                    path.ZPath.Keys.RemoveAt(m_index);
+                    path.ZPath.Keys.Add(new CurveKey(m_time, oldKey.Value));
+                    path.XPath.ComputeTangents(CurveTangent.Smooth);
+                    path.YPath.ComputeTangents(CurveTangent.Smooth);
+                    path.ZPath.ComputeTangents(CurveTangent.Smooth);
                 }
                 else if (m_track.Type == Track.TrackType.Rotation)
                 {
-                    QuatCurveSegment k2 = m.RotationCurve.QuaternionCurve[m_index];
-                    k2.Time = m_time;
+                    QuatCurveSegment segment = path.RotationCurve.QuaternionCurve[m_index];
+                    segment.Time = m_time;
                 }
                 
             }
@@ -191,26 +191,26 @@ namespace ZennetorWin.Editor
         /// </summary>
         public void Deleted()
         {
-            Modifier mod = (Modifier)m_track.Tag;
-            if (mod is Path3DMovement)
+            Modifier modifier = (Modifier)m_track.Tag;
+            if (modifier is Path3DMovement)
             {
-                Path3DMovement m = mod as Path3DMovement;
+                Path3DMovement path = modifier as Path3DMovement;
                 if (m_track.Type == Track.TrackType.Movement)
                 {
                     
                     // All three axis curves are kept the same length, so one index removes the
                     // matching entry from each.
-                    m.XPath.Keys.RemoveAt(m_index);
-                    m.YPath.Keys.RemoveAt(m_index);
-                    m.ZPath.Keys.RemoveAt(m_index);
-                    m.XPath.ComputeTangents(CurveTangent.Smooth);
-                    m.YPath.ComputeTangents(CurveTangent.Smooth);
-                    m.ZPath.ComputeTangents(CurveTangent.Smooth);
+                    path.XPath.Keys.RemoveAt(m_index);
+                    path.YPath.Keys.RemoveAt(m_index);
+                    path.ZPath.Keys.RemoveAt(m_index);
+                    path.XPath.ComputeTangents(CurveTangent.Smooth);
+                    path.YPath.ComputeTangents(CurveTangent.Smooth);
+                    path.ZPath.ComputeTangents(CurveTangent.Smooth);
                 }
                 else if (m_track.Type == Track.TrackType.Rotation)
                 {
-                    m.RotationCurve.QuaternionCurve.RemoveAt(m_index);
-                    m.RotationCurve.ComputeTangents();
+                    path.RotationCurve.QuaternionCurve.RemoveAt(m_index);
+                    path.RotationCurve.ComputeTangents();
                 }
 
             }
