@@ -49,26 +49,26 @@ namespace ZennetorWin.Editor
             // Tick spacing is chosen so neighbouring ticks stay 5 to 50 pixels apart. Step starts
             // at 0.1 s and is scaled by powers of ten.
             float minDist = 5, maxDist = 50;
-            float scale = 0.1f;
+            float step = 0.1f;
 
             // Example: scale.X = 1 and 100 pixels per second give 10 pixels per 0.1 s, which is in
             // range, so 0.1 s steps are kept.
-            int numPixel = (int)Math.Round(m_canvasControl.scale.X * m_canvasControl.PixelPerSecond * scale);
+            int numPixel = (int)Math.Round(m_canvasControl.scale.X * m_canvasControl.PixelPerSecond * step);
             if (numPixel < minDist)
             {
                 // A zoom factor of zero never reaches minDist, so this loop would not end.
                 while (numPixel < minDist)
                 {
-                    scale *= 10;
-                    numPixel = (int)Math.Round(m_canvasControl.scale.X * m_canvasControl.PixelPerSecond * scale);
+                    step *= 10;
+                    numPixel = (int)Math.Round(m_canvasControl.scale.X * m_canvasControl.PixelPerSecond * step);
                 }
             }
             else if (numPixel > maxDist)
             {
                 while (numPixel > maxDist)
                 {
-                    scale *= 0.1f;
-                    numPixel = (int)Math.Round(m_canvasControl.scale.X * m_canvasControl.PixelPerSecond * scale);
+                    step *= 0.1f;
+                    numPixel = (int)Math.Round(m_canvasControl.scale.X * m_canvasControl.PixelPerSecond * step);
                 }
             }
 
@@ -84,7 +84,7 @@ namespace ZennetorWin.Editor
 
             // Start at the last step at or before the visible time offset, so the first tick lines
             // up with whole multiples of the step.
-            float t = (float)Math.Floor(m_canvasControl.TimeOffset / scale) * scale;
+            float t = (float)Math.Floor(m_canvasControl.TimeOffset / step) * step;
             while (m_canvasControl.TimeToPixelX(t) < this.Bounds.Width)
             {
                 endPoint.X = (m_canvasControl.TimeToPixelX(t));
@@ -94,13 +94,13 @@ namespace ZennetorWin.Editor
                 // Every fifth step gets a long, labelled tick. Below one second the time is turned
                 // into a whole step count first, because float remainders of fractions are rarely
                 // exact.
-                if (scale < 1)
+                if (step < 1)
                 {
-                    int factor = (int)Math.Round(1.0f / scale);
-                    // Example: step 0.1 and t = 1.5 give factor 10 and logic 15, and 15 % 5 == 0
+                    int factor = (int)Math.Round(1.0f / step);
+                    // Example: step 0.1 and t = 1.5 give factor 10 and stepCount 15, and 15 % 5 == 0
                     // makes it a long tick.
-                    int logic = (int)Math.Round(t * factor);
-                    if ((logic % 5) == 0)
+                    int stepCount = (int)Math.Round(t * factor);
+                    if ((stepCount % 5) == 0)
                     {
                         isBig = true;
                     }
@@ -109,7 +109,7 @@ namespace ZennetorWin.Editor
                 {
                     // At steps of one second or more the float remainder against five steps is
                     // exact for whole seconds.
-                    if (t % ((int)scale * 5) == 0)
+                    if (t % ((int)step * 5) == 0)
                     {
                         isBig = true;
                     }
@@ -133,7 +133,7 @@ namespace ZennetorWin.Editor
                     graphics.DrawLine(pen, startSmallPoint, endPoint);
                 }
 
-                t += scale;
+                t += step;
             }
         }
 
