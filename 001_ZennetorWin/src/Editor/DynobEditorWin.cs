@@ -73,13 +73,13 @@ namespace ZennetorWin.Editor
             // dynob.
             if (trackEditorControl1.SelectedKey == null && m_selectedDynob != null)
             {
-                Vector3Property p1 = (Vector3Property)m_selectedDynob.GetPropertyByName("position");
-                p1.Value = p1.Value + e.position;
+                Vector3Property position = (Vector3Property)m_selectedDynob.GetPropertyByName("position");
+                position.Value = position.Value + e.position;
 
-                QuaternionProperty p2 = (QuaternionProperty)m_selectedDynob.GetPropertyByName("rotation");
+                QuaternionProperty rotation = (QuaternionProperty)m_selectedDynob.GetPropertyByName("rotation");
                 // Rotation is pre-multiplied by the input, so the delta is applied on top of the
                 // current orientation.
-                p2.Value = e.rotation * p2.Value;
+                rotation.Value = e.rotation * rotation.Value;
 
                 // Setting Dead to false brings the dynob back if it was marked dead, so moves stay
                 // visible.
@@ -153,12 +153,12 @@ namespace ZennetorWin.Editor
 
                 m_selectedDynob = DynobFactory.Instance.Pool[guid];
 
-                Vector3Property vector3 = (Vector3Property)m_selectedDynob.GetPropertyByName("color");
-                if (vector3 != null)
+                Vector3Property selectedColor = (Vector3Property)m_selectedDynob.GetPropertyByName("color");
+                if (selectedColor != null)
                 {
-                    m_originalColor = vector3.Value;
+                    m_originalColor = selectedColor.Value;
                     // Highlight by brightening each channel by 0.2.
-                    vector3.Value += new Vector3(0.2f, 0.2f, 0.2f);
+                    selectedColor.Value += new Vector3(0.2f, 0.2f, 0.2f);
                 }
 
                 SelectDynob();
@@ -176,8 +176,8 @@ namespace ZennetorWin.Editor
 
             (m_selectedDynobXml.Element("ModifierList") ?? new XElement("null")).Elements().ForEach(
                 delegate(XElement modifier) {
-                    string type = modifier.Attribute("name").Value;
-                    Zennetor.Modifier mod = m_selectedDynob.GetModifierByName(type);
+                    string name = modifier.Attribute("name").Value;
+                    Zennetor.Modifier mod = m_selectedDynob.GetModifierByName(name);
                     if (mod != null)
                     {
                         modifierBox.Items.Add(new ModifierDesc(mod, modifier));
@@ -196,10 +196,10 @@ namespace ZennetorWin.Editor
         {
             if (m_selectedDynob != null)
             {
-                Vector3Property vector3 = (Vector3Property)m_selectedDynob.GetPropertyByName("color");
-                if (vector3 != null)
+                Vector3Property color = (Vector3Property)m_selectedDynob.GetPropertyByName("color");
+                if (color != null)
                 {
-                    vector3.Value = m_originalColor;
+                    color.Value = m_originalColor;
                 }
             }
 
@@ -214,8 +214,8 @@ namespace ZennetorWin.Editor
         {
             if (modifierBox.SelectedItem != null)
             {
-                ModifierDesc mModDesc = (ModifierDesc)modifierBox.SelectedItem;
-                trackEditorControl1.RegisterModifier(mModDesc);
+                ModifierDesc modifierDesc = (ModifierDesc)modifierBox.SelectedItem;
+                trackEditorControl1.RegisterModifier(modifierDesc);
             }
         }
 
