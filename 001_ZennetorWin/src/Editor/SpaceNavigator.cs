@@ -60,10 +60,10 @@ namespace ZennetorWin.Editor
 			double scalar;
 
 			DateTime now = DateTime.Now;
-			TimeSpan dif = now - lastUpdate;
+			TimeSpan elapsed = now - lastUpdate;
 			lastUpdate = now;
 
-			scalar = (double)dif.TotalMilliseconds / sensor.Period;
+			scalar = (double)elapsed.TotalMilliseconds / sensor.Period;
 			scalar *= 0.001f;
 
 			// After an idle reading the elapsed time spans the pause, so the first moving reading

@@ -259,7 +259,7 @@ namespace ZennetorWin.Editor
 
 			// Markers are moved into world space with this matrix; the property must exist and be
 			// a MatrixProperty.
-			Matrix m = ((MatrixProperty)GlobalProperties.Instance.GetPropertyByName("toRealWorldPosition")).Value;
+			Matrix toRealWorldPosition = ((MatrixProperty)GlobalProperties.Instance.GetPropertyByName("toRealWorldPosition")).Value;
 
 			if (modifierDesc.modifier is Path3DMovement)
 			{
@@ -285,7 +285,7 @@ namespace ZennetorWin.Editor
 
 						// Assumes YPath and ZPath have at least as many keys as XPath.
 						Vector3 v = new Vector3((float)k.Value, (float)pathModifier.YPath.Keys[index].Value, (float)pathModifier.ZPath.Keys[index].Value);
-						v = Vector3.Transform(v, m);
+						v = Vector3.Transform(v, toRealWorldPosition);
 
 						DebugSphere sphere = new DebugSphere();
 						sphere.Position = v;
@@ -313,7 +313,7 @@ namespace ZennetorWin.Editor
 						rotationTrack.Keys.Add(key);
 
 						Vector3 v = pathModifier.EvaluatePosition(s.Time);
-						v = Vector3.Transform(v, m);
+						v = Vector3.Transform(v, toRealWorldPosition);
 
 						DebugCube cube = new DebugCube();
 						cube.Position = v;
