@@ -117,12 +117,12 @@ namespace ZennetorWin.Editor
 
             foreach (XElement instance in instances)
             {
-                string dynobName = instance.Attribute("dynob").Value.ToString();
+                string dynobName = instance.Attribute("dynob").Value;
                 TreeNode node = dynobTreeView.Nodes.Find(dynobName, false).FirstOrDefault();
                 // Instances whose dynob is not in the tree are skipped.
                 if (node != null)
                 {
-                    TreeNode instanceNode = new TreeNode(instance.Attribute("dynob").Value.ToString());
+                    TreeNode instanceNode = new TreeNode(instance.Attribute("dynob").Value);
                     instanceNode.Tag = instance;
                     node.Nodes.Add(instanceNode);
                 }

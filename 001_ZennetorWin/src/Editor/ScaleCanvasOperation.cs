@@ -48,7 +48,7 @@ namespace ZennetorWin.Editor
 				// The offset absorbs how far the anchored time drifted so that point stays under
 				// the cursor.
 				float tOff = realTime - staticTime;
-				m_canvasControl.TimeOffset -= (float)tOff;
+				m_canvasControl.TimeOffset -= tOff;
 				// The clamp at zero can leave the anchor slightly off when zooming near the start.
 				m_canvasControl.TimeOffset = Math.Max(0, m_canvasControl.TimeOffset);
 			}

@@ -63,7 +63,7 @@ namespace ZennetorWin.Editor
 			TimeSpan elapsed = now - lastUpdate;
 			lastUpdate = now;
 
-			scalar = (double)elapsed.TotalMilliseconds / sensor.Period;
+			scalar = elapsed.TotalMilliseconds / sensor.Period;
 			scalar *= 0.001f;
 
 			// After an idle reading the elapsed time spans the pause, so the first moving reading

@@ -241,7 +241,7 @@ namespace ZennetorWin.Editor
 				label.Left = 5;
 				// Centres each label on its track row with a 6 px lift for text height; e.g. row 1
 				// at height 30 gives y 39.
-				int y = (int)((m_trackHeight * ((float)i + 0.5f))) - 6;
+				int y = (int)((m_trackHeight * (i + 0.5f))) - 6;
 				label.Top = y + trackCanvasControl.Bounds.Top;
 				m_trackLabels.Add(label);
 				Controls.Add(label);
@@ -284,7 +284,7 @@ namespace ZennetorWin.Editor
 						positionTrack.Keys.Add(key);
 
 						// Assumes YPath and ZPath have at least as many keys as XPath.
-						Vector3 v = new Vector3((float)k.Value, (float)pathModifier.YPath.Keys[index].Value, (float)pathModifier.ZPath.Keys[index].Value);
+						Vector3 v = new Vector3(k.Value, pathModifier.YPath.Keys[index].Value, pathModifier.ZPath.Keys[index].Value);
 						v = Vector3.Transform(v, toRealWorldPosition);
 
 						DebugSphere sphere = new DebugSphere();
