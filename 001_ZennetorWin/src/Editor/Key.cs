@@ -102,7 +102,6 @@ namespace ZennetorWin.Editor
         public bool SetFromString(string value)
         {
             bool failed = false;
-            IFormatProvider format = CultureInfo.InvariantCulture.NumberFormat;
 
             if (Track != null)
             {
