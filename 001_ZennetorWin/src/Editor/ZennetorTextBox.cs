@@ -52,7 +52,7 @@ namespace ZennetorWin.Editor
                         string allowedchars = "0123456789.,-";
                         // Char 8 is backspace; without it a numbers-only box could not delete.
                         // Space is kept for separating vector components.
-                        if (!(allowedchars.Contains(e.KeyChar.ToString()) || e.KeyChar == (char)8 || e.KeyChar == ' '))
+                        if (!(allowedchars.Contains(e.KeyChar.ToString()) || e.KeyChar == (char)Keys.Back || e.KeyChar == ' '))
                         {
                             e.Handled = true;
                             return;
