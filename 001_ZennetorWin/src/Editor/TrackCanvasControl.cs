@@ -186,7 +186,7 @@ namespace ZennetorWin.Editor
     }
 
     /// <summary>
-    /// Shape with position, rotation and colour, drawn as a debug helper in the track canvas.
+    /// Shape with position, rotation and colour, drawn as a debug helper in the 3D view.
     /// </summary>
     public struct DebugCube
     {

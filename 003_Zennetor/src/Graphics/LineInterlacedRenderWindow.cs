@@ -49,7 +49,7 @@ namespace Zennetor.Graphics
 			base.Initialize();
 
 			// This runs before the shader is loaded, so the size and render targets exist first.
-			// The height parameter is still null at this point and is set at 59 instead.
+			// The height parameter is still null at this point and is set after the shader loads instead.
 			this.GraphicsDeviceReset(null, EventArgs.Empty);
 
 			//Loads the shader.			
@@ -162,7 +162,7 @@ namespace Zennetor.Graphics
 			m_game.OffscreenRender();
 			
 			// The order is left eye, right eye, then unbind. The targets must be released before
-			// 161 binds them as shader textures.
+			// they are bound as shader textures.
 			m_isLeft = true;
 			UpdateStereo();
 			
