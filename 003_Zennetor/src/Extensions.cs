@@ -45,7 +45,7 @@ namespace Zennetor
 
         public static float Clamp(this float x, float min, float max)
         {
-            return Math.Max(min, Math.Min(max, x));
+            return MathHelper.Clamp(x, min, max);
         }
 
         /// <summary>
@@ -58,7 +58,7 @@ namespace Zennetor
 
         public static Vector3 Lerp(float t, Vector3 a, Vector3 b)
         {
-            return a + (b - a) * t;
+            return Vector3.Lerp(a, b, t);
         }
 
         /// <summary>

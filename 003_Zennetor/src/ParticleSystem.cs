@@ -141,13 +141,13 @@ namespace Zennetor
 
             velocity *= m_settings.EmitterVelocitySensitivity;
 
-            float horizontalVelocity = MathHelper.Lerp(m_settings.MinHorizontalVelocity,
-                m_settings.MaxHorizontalVelocity, (float)m_random.NextDouble());
+            float horizontalVelocity = m_random.Between(m_settings.MinHorizontalVelocity,
+                m_settings.MaxHorizontalVelocity);
             double horizontalAngle = m_random.NextDouble() * MathHelper.TwoPi;
             velocity.X += horizontalVelocity * (float)Math.Cos(horizontalAngle);
             velocity.Z += horizontalVelocity * (float)Math.Sin(horizontalAngle);
-            velocity.Y += MathHelper.Lerp(m_settings.MinVerticalVelocity,
-                m_settings.MaxVerticalVelocity, (float)m_random.NextDouble());
+            velocity.Y += m_random.Between(m_settings.MinVerticalVelocity,
+                m_settings.MaxVerticalVelocity);
 
             Color randomValues = new Color((byte)m_random.Next(256), (byte)m_random.Next(256),
                 (byte)m_random.Next(256), (byte)m_random.Next(256));
